@@ -1,0 +1,745 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ExprParser
+{
+	#region OptIFuncExpr
+	/// <summary>
+	/// Base for text-valued built-in functions: holds the argument nodes, folds itself into a text
+	/// literal when every argument is a literal, and otherwise evaluates arguments before its own
+	/// step.
+	/// </summary>
+	public abstract class OptSFuncExpr : OptSExprBase, IOptFuncExpr
+	{
+		public OptExprBase[] Arguments = default(OptExprBase[]);
+		public string name = "";
+		
+		public abstract Type[] GetTps();
+		public abstract void CheckParams();
+		
+		public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
+		{{
+			var l = (this);
+			// Names are collected from every argument in order, so a variable used twice is
+			// reported twice.
+			return Enumerable.SelectMany(l.Arguments, a => a.GetVarNames(nn, ns, no));
+		}}
+		
+		/// <summary>
+		/// Replaces each argument in place with f's result and returns this same node, so callers
+		/// must use the return value only as a convenience. A result that is not an OptExprBase
+		/// becomes null through the "as" cast.
+		/// </summary>
+		internal IOptExpr TransformAllSubExprs(Func<IOptExpr, IOptExpr> f)
+		{{
+			var i = 0;
+			var __repeat_i = Arguments.Length-1;
+			// The guard skips the loop when there are no arguments; with an empty array the upper
+			// bound is -1.
+			if (i<=__repeat_i) for(;;)
+			{				Arguments[i] = f(Arguments[i]) as OptExprBase;
+				
+				if (i==__repeat_i) break;
+				i++;
+			}
+			return this;
+		}}
+		
+		public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
+		{{
+			var l = (this);
+			return l.TransformAllSubExprs(a => a.FixVarExprs(sn, ss, so, nn, ns, no));
+		}}
+		
+		public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no)
+		{{
+			var l = (this);
+			return l.TransformAllSubExprs(a => a.UnFixVarExprs(nn, ns, no));
+		}}
+		
+		public override IOptExpr FinalFixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
+		{{
+			var l = (this);
+			return l.TransformAllSubExprs(a => a.FinalFixVarExprs(sn, ss, so, nn, ns, no));
+		}}
+		
+		public override IOptExpr Openup()
+		{{
+			var l = (this);
+			return l.TransformAllSubExprs(a => a.Openup());
+		}}
+		
+		public IOptExpr OptimizeFully(IOptExpr a)
+		{{
+			return a.Optimize().Openup().Optimize();
+		}}
+		
+		public bool IsLiteral(OptExprBase a)
+		{{
+			return a is IOptLiteralExpr;
+		}}
+		
+		#region GetCalc
+		public override Action GetCalc()
+		{{
+			// Chains the argument calculators into one multicast delegate, so invoking it
+			// evaluates the arguments left to right. Derived functions append their own Calc after
+			// this, which makes the argument results ready before they are read.
+			return Delegate.Combine(PABCSystem_implementation______.PABCSystem_implementation______.ConvertAll(Arguments, a => a.GetCalc() as Delegate)) as Action;
+		}}
+		#endregion
+
+		
+		
+		
+		#region Optimize
+		public override IOptExpr Optimize()
+		{
+			IOptExpr res;
+			
+			var check = new Func<IOptExpr,IOptExpr>(a=>{
+				var aa = a;
+				return aa.Optimize().Openup().Optimize();
+			});
+			
+			// Arguments are optimized before CheckParams, so the parameter check sees the
+			// simplified argument nodes.
+			TransformAllSubExprs(check);
+			
+			CheckParams();
+			
+			// Constant folding: all-literal arguments let the function run once now. Its text
+			// result is copied into a new literal node, and that literal replaces this node. Note
+			// that All is true for zero arguments.
+			if (Arguments.All(a=>a is IOptLiteralExpr))
+			{
+				var r = new OptSLiteralExpr();
+				// Runs the argument calculators and this function's own Calc, leaving the value in
+				// this.res.
+				GetCalc()();
+				r.res = this.res;
+				return r;
+			}
+			
+			res = this;
+			
+			return res;
+		}
+		#endregion
+		
+		public override string ToString()
+		{{
+			var s = "";
+			s = "{s}" + $"{name}({PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Arguments, ",")})";
+			return s;
+		}}
+	}
+	#endregion
+	
+	#region UnOptVarExpr
+	/// <summary>
+	/// A variable known only by name, not yet bound to a storage slot. It counts as untyped until
+	/// FixVarExprs or FinalFixVarExprs chooses a slot.
+	/// </summary>
+	public class UnOptVarExpr : OptOExprBase, IOptVarExpr
+	{
+		public string name = "";
+		
+		
+		
+		#region Constructors
+		public UnOptVarExpr(string name)
+		{
+			this.name=name;
+		}
+		#endregion
+		public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
+		{
+			var l = this;
+			return new[]{ l.name };
+		}
+		
+		public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
+		{
+			IOptExpr r;
+			
+			// The numeric list is checked first, then the text list. A name found in both lists
+			// binds as numeric.
+			if (nn.Contains(name))
+			{
+				r = new OptNVarExpr { souce = sn, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(nn, name) };
+			}
+			else
+			if (ns.Contains(name))
+			{
+				r = new OptSVarExpr { souce = ss, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(ns, name) };
+			}
+			else
+			{
+				// Any name not found in either typed list falls to the untyped slots. If it is
+				// also missing from no, IndexOf yields an index that is not a valid slot, so
+				// callers pass name lists built from this expression's own variables.
+				r = new OptOVarExpr { souce = so, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(no, name) };
+			}
+			
+			return r;
+		}
+		
+		public override IOptExpr FinalFixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
+		{
+			IOptExpr r;
+			
+			// Unlike FixVarExprs, a name found in none of the three lists becomes a null literal
+			// instead of a slot reference.
+			if (nn.Contains(name))
+			{
+				r = new OptNVarExpr { souce = sn, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(nn, name) };
+			}
+			else
+			if (ns.Contains(name))
+			{
+				r = new OptSVarExpr { souce = ss, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(ns, name) };
+			}
+			else
+			if (no.Contains(name))
+			{
+				r = new OptOVarExpr { souce = so, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(no, name) };
+			}
+			else
+			{
+				r = new OptNullLiteralExpr();
+			}
+			
+			return r;
+		}
+		
+		 protected internal UnOptVarExpr()
+		 {
+			
+		 }
+		public override string ToString()
+		{{
+			var s = "";
+			s = "obj_var[?]";
+			return s;
+		}}
+	}
+	#endregion
+	
+	#region OptNVarExpr
+	public class OptNVarExpr : OptNExprBase, IOptVarExpr
+	{
+		public double[] souce = default(double[]);
+		public int id = 0;
+		
+		
+		
+		#region Constructors
+		public OptNVarExpr()
+		{
+			
+		}
+		#endregion
+		
+		public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
+		{
+			
+			// id indexes both souce and the name array, so the two must stay aligned: nn[id] names
+			// the value at sn[id].
+			return new[]{ nn[id] };
+		}
+		
+		public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no)
+		{
+			
+			// Reverts to a name-only node and wraps it so the result still counts as numeric when
+			// it is rebound.
+			var res = new UnOptVarExpr(nn[id]);
+			
+			return OptExprBase.AsDefinitelyNumExpr(res, null);
+		}
+		
+		#region Calc're
+		public void Calc()
+		{
+			// Reads the slot at call time, so values written into the shared array after building
+			// are seen on the next evaluation.
+			res = souce[id];
+		}
+		
+		public override Action GetCalc()
+		{
+			return new Action(Calc);
+		}
+		
+		#endregion
+		public override string ToString()
+		{{
+			var s = "";
+			s = $"num_var[{id}]";
+			return s;
+		}}
+	}
+	#endregion
+	
+	#region OptSVarExpr
+	public class OptSVarExpr : OptSExprBase, IOptVarExpr
+	{
+		public string[] souce = default(string[]);
+		public int id = 0;
+		
+		
+		
+		#region Constructors
+		public OptSVarExpr()
+		{
+			
+		}
+		#endregion
+		public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
+		{
+			
+			return new[]{ ns[id] };
+		}
+		
+		public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no)
+		{
+			
+			var res = new UnOptVarExpr(ns[id]);
+			
+			// Wrapped as a text expression so the type is kept after the node is reverted to a
+			// name-only variable.
+			return OptExprBase.AsStrExpr(res);
+		}
+		
+		#region Calc're
+		public void Calc()
+		{
+			res = souce[id];
+		}
+		
+		public override Action GetCalc()
+		{
+			return new Action(Calc);
+		}
+		
+		#endregion
+		public override string ToString()
+		{{
+			var s = "";
+			s = $"str_var[{id}]";
+			return s;
+		}}
+	}
+	#endregion
+	
+	#region OptOVarExpr
+	public class OptOVarExpr : OptOExprBase, IOptVarExpr
+	{
+		public object[] souce = default(object[]);
+		public int id = 0;
+		
+		
+		
+		#region Constructors
+		public OptOVarExpr()
+		{
+			
+		}
+		#endregion
+		public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
+		{
+			
+			return new[]{ no[id] };
+		}
+		
+		public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no)
+		{
+			return new UnOptVarExpr(no[id]);
+		}
+		
+		#region Calc're
+		public void Calc()
+		{
+			res = souce[id];
+		}
+		
+		public override Action GetCalc()
+		{
+			return new Action(Calc);
+		}
+		
+		#endregion
+		public override string ToString()
+		{{
+			var s = "";
+			s = $"obj_var[{id}]";
+			return s;
+		}}
+	}
+	#endregion
+	
+	#region OptimizatorExternals
+	#region OptExpr
+	/// <summary>
+	/// Owns the variable storage arrays that bound variable nodes read from. The names at index i
+	/// in each *_names array match the value at index i in the array of the same kind.
+	/// </summary>
+	public abstract class OptExprWrapper : IExpr
+	{
+		public string[] n_vars_names = default(string[]);
+		public string[] s_vars_names = default(string[]);
+		public string[] o_vars_names = default(string[]);
+		public double[] n_vars = default(double[]);
+		public string[] s_vars = default(string[]);
+		public object[] o_vars = default(object[]);
+		public CalcDelegate MainCalcProc = default(CalcDelegate);
+		
+		public abstract OptExprBase GetMain();
+		
+		public abstract void Optimize(List<string> nvn, List<string> svn);
+		public abstract void FinalOptimize(List<string> nvn, List<string> svn);
+		
+		public abstract object Calc(Dictionary<string, double> n_vars, Dictionary<string, string> s_vars);
+		
+		public static OptExprWrapper FromExpr(Expr e, List<string> n_vars_names, List<string> s_vars_names, Func<OptExprBase, OptExprBase> conv)
+		{
+			return ExprParser_implementation______.OptConverter.GetOptExprWrapper(e, n_vars_names, s_vars_names, conv);
+		}
+		
+		#region OptBase
+		protected internal OptExprBase OptBase(OptExprBase me, List<string> nvn, List<string> svn)
+		{
+			OptExprBase r;
+			
+			// First unbinds every variable back to a name, so the expression can be rebound to
+			// fresh arrays that hold only the variables still in use.
+			var Opted = me.UnFixVarExprs(n_vars_names, s_vars_names, o_vars_names);
+			
+			var n_vars_names_ls = new List<string>();
+			var s_vars_names_ls = new List<string>();
+			var o_vars_names_ls = new List<string>();
+			
+			// Each name is sorted by the caller's lists, numeric first, then text, and otherwise
+			// untyped. Duplicate uses of a name are added again, and IndexOf later binds them all
+			// to the first slot.
+			foreach (var name in Opted.GetVarNames(null, null, null))
+			{
+				if (nvn.Contains(name))
+					n_vars_names_ls.Add(name);
+				else
+				if (svn.Contains(name))
+					s_vars_names_ls.Add(name);
+				else
+					o_vars_names_ls.Add(name);
+			}
+			
+			// The new storage arrays start at the defaults that StartCalc also applies to missing
+			// variables: 0.0, the empty string and null.
+			var n_vars_new = PABCSystem.PABCSystem.ArrFill(n_vars_names_ls.Count, 0.0);
+			var s_vars_new = PABCSystem.PABCSystem.ArrFill(s_vars_names_ls.Count, "");
+			var o_vars_new = PABCSystem.PABCSystem.ArrFill<object>(o_vars_names_ls.Count, null);
+			
+			var upop = n_vars_names_ls.ToArray();
+			var uspp = s_vars_names_ls.ToArray();
+			var uopp = o_vars_names_ls.ToArray();
+			
+			// Binding happens before the optimize passes, so the folding steps see typed variable
+			// nodes.
+			Opted = Opted.
+				FixVarExprs(n_vars_new, s_vars_new, o_vars_new, upop, uspp, uopp).
+				Optimize().Openup().Optimize();
+			
+			r = Opted as OptExprBase;
+			
+			// The names and arrays are replaced only after the rebuild succeeds, keeping them
+			// consistent with the nodes' souce references.
+			n_vars_names = upop;
+			s_vars_names = uspp;
+			o_vars_names = uopp;
+			
+			n_vars = n_vars_new;
+			s_vars = s_vars_new;
+			o_vars = o_vars_new;
+			
+			
+			
+			// The calculator is stored once. With a null delegate, which happens when there is
+			// nothing to run, evaluation just reads the current result.
+			MainCalcProc = Opted.GetCalc()==null?null:new CalcDelegate(Opted.GetCalc().Invoke);
+			
+			return r;
+		}
+		#endregion OptBase
+		
+		#region FinalOptBase
+		protected internal OptExprBase FinalOptBase(OptExprBase me, List<string> nvn, List<string> svn)
+		{
+			OptExprBase r;
+			
+			// Same pipeline as OptBase, but FinalFixVarExprs turns names unknown to all lists into
+			// null literals.
+			var Opted = me.UnFixVarExprs(n_vars_names, s_vars_names, o_vars_names);
+			
+			var n_vars_names_ls = new List<string>();
+			var s_vars_names_ls = new List<string>();
+			var o_vars_names_ls = new List<string>();
+			
+			foreach (var name in Opted.GetVarNames(null, null, null))
+			{
+				if (nvn.Contains(name))
+					n_vars_names_ls.Add(name);
+				else
+				if (svn.Contains(name))
+					s_vars_names_ls.Add(name);
+				else
+					o_vars_names_ls.Add(name);
+			}
+			
+			var n_vars_new = PABCSystem.PABCSystem.ArrFill(n_vars_names_ls.Count,0.0);
+			var s_vars_new = PABCSystem.PABCSystem.ArrFill(s_vars_names_ls.Count,"");
+			var o_vars_new = PABCSystem.PABCSystem.ArrFill<object>(o_vars_names_ls.Count, null);
+			
+			var upop = n_vars_names_ls.ToArray();
+			var uspp = s_vars_names_ls.ToArray();
+			var uopp = o_vars_names_ls.ToArray();
+			
+			Opted = Opted.
+				FinalFixVarExprs(n_vars_new, s_vars_new, o_vars_new, upop, uspp, uopp).
+				Optimize().Openup().Optimize();
+			
+			r = Opted as OptExprBase;
+			
+			n_vars_names = upop;
+			s_vars_names = uspp;
+			o_vars_names = uopp;
+			
+			n_vars = n_vars_new;
+			s_vars = s_vars_new;
+			o_vars = o_vars_new;
+			
+			
+			
+			MainCalcProc = Opted.GetCalc()==null?null:new CalcDelegate(Opted.GetCalc().Invoke);
+			
+			return r;
+		}
+		#endregion FinalOptBase
+		
+		#region StartCalc
+		/// <summary>
+		/// Copies the caller's values into the bound slots by name, then runs the calculator.
+		/// Missing numeric values become 0.0 and missing text values become "".
+		/// </summary>
+		protected internal void StartCalc(Dictionary<string, double> n_vars, Dictionary<string, string> s_vars)
+		{
+			var __repeat_i = n_vars_names.Length-1;
+			for (int i = 0; i <= __repeat_i; i++)
+			{
+				var name = n_vars_names[i];
+				
+				if (n_vars.ContainsKey(name))
+					this.n_vars[i] = n_vars[name];
+				else	
+					this.n_vars[i] = 0.0;
+				
+			}
+			var __repeat_i1 = s_vars_names.Length-1;
+			for (int i = 0; i <= __repeat_i1; i++)
+			{
+				var name = s_vars_names[i];
+				
+				if (s_vars.ContainsKey(name))
+					this.s_vars[i] = s_vars[name];
+				else	
+					this.s_vars[i] = "";
+				
+			}
+			var __repeat_i2 = o_vars_names.Length-1;
+			for (int i = 0; i <= __repeat_i2; i++)
+			{
+				var name = o_vars_names[i];
+				
+				// For an untyped slot a numeric value wins over a text value of the same name. A
+				// name absent from both gives null.
+				if (n_vars.ContainsKey(name))
+					o_vars[i] = n_vars[name];
+				else
+				if (s_vars.ContainsKey(name))
+					o_vars[i] = s_vars[name];
+				else	
+					o_vars[i] = null;
+				
+			}
+			if(MainCalcProc!=null) MainCalcProc();
+		}
+		#endregion StartCalc
+		
+	}
+	#endregion OptExpr
+	
+	#region ONExpr
+	public class OptNExprWrapper : OptExprWrapper
+	{
+		
+		public OptNExprBase Main = default(OptNExprBase);
+		
+		public override OptExprBase GetMain()
+		{
+			return Main;
+		}
+		
+		public override void Optimize(List<string> nvn, List<string> svn)
+		{
+			
+			Main = OptBase(Main, nvn, svn) as OptNExprBase;
+			
+		}
+		
+		public override void FinalOptimize(List<string> nvn, List<string> svn)
+		{
+			
+			Main = FinalOptBase(Main, nvn, svn) as OptNExprBase;
+			
+		}
+		
+		#region constr
+		public double CalcN(Dictionary<string, double> n_vars, Dictionary<string, string> s_vars)
+		{
+			StartCalc(n_vars, s_vars);
+			// The result is read from the root node's res after StartCalc ran the calculator,
+			// which also holds for a folded literal whose res was set earlier.
+			return Main.res;
+		}
+		
+		public override object Calc(Dictionary<string, double> n_vars, Dictionary<string, string> s_vars)
+		{
+			return CalcN(n_vars, s_vars);
+		}
+		
+		protected internal OptNExprWrapper(){}
+		public OptNExprWrapper(OptNExprBase Main)
+		{
+			this.Main = Main;
+		}
+		#endregion constr
+		
+		public override string ToString()
+		{
+			var s = "";
+			s = $"{Main}";
+			return s;
+		}
+	}
+	#endregion
+	
+	#region OSExpr
+	public class OptSExprWrapper : OptExprWrapper
+	{
+		
+		public OptSExprBase Main = default(OptSExprBase);
+		
+		public override OptExprBase GetMain()
+		{
+			return Main;
+		}
+		
+		public override void Optimize(List<string> nvn, List<string> svn)
+		{
+			
+			Main = OptBase(Main, nvn, svn) as OptSExprBase;
+			
+		}
+		
+		public override void FinalOptimize(List<string> nvn, List<string> svn)
+		{
+			
+			Main = FinalOptBase(Main, nvn, svn) as OptSExprBase;
+			
+		}
+		
+		#region constr
+		public string CalcS(Dictionary<string, double> n_vars, Dictionary<string, string> s_vars)
+		{
+			string res = "";
+			StartCalc(n_vars, s_vars);
+			res = Main.res;
+			return res;
+		}
+		
+		public override object Calc(Dictionary<string, double> n_vars, Dictionary<string, string> s_vars)
+		{
+			return CalcS(n_vars, s_vars);
+		}
+		protected internal OptSExprWrapper(){}
+		public OptSExprWrapper(OptSExprBase Main)
+		{
+			this.Main = Main;
+		}
+		#endregion constr
+		
+		public override string ToString()
+		{
+			var s = "";
+			s = $"{Main}";
+			return s;
+		}
+		
+	}
+	#endregion
+	
+	#region OOExpr
+	public class OptOExprWrapper : OptExprWrapper
+	{
+		
+		public OptExprBase Main = default(OptExprBase);
+		
+		public override OptExprBase GetMain()
+		{
+			return Main;
+		}
+		
+		public override void Optimize(List<string> nvn, List<string> svn)
+		{
+			
+			Main = OptBase(Main, nvn, svn);
+			
+		}
+		
+		public override void FinalOptimize(List<string> nvn, List<string> svn)
+		{
+			
+			Main = FinalOptBase(Main, nvn, svn);
+			
+		}
+		
+		#region constr
+		public override object Calc(Dictionary<string, double> n_vars, Dictionary<string, string> s_vars)
+		{
+			StartCalc(n_vars, s_vars);
+			// GetRes returns the root's value boxed, so the type depends on which kind of node
+			// Main turned out to be.
+			return Main.GetRes();
+		}
+		
+		
+		
+		protected internal OptOExprWrapper(){}
+		public OptOExprWrapper(OptOExprBase Main)
+		{
+			this.Main = Main;
+		}
+		#endregion constr
+		
+		public override string ToString()
+		{
+			var s = "";
+			s = $"{Main}";
+			return s;
+		}
+	}
+	#endregion
+	#endregion
+}

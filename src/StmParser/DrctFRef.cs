@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using TStm = System.String;
+using TFileMode = System.IO.FileMode; // тип режима открытия файла
+using TFileAccess = System.IO.FileAccess; // тип прав доступа к файлу
+using TFileShare = System.IO.FileShare; // тип прав доступа к файлу другим процессам
+
+namespace StmParser
+{
+  public class DrctFRef : DrctStmBase, IFileRefStm
+  {
+    /// <summary>
+    /// Names are kept raw; GetRefs wraps each one as a string literal without substitution.
+    /// </summary>
+    public string[] fns; // Имена файлов, векторная и динамическая подстановка на которых ещё не выполнена
+
+    public DrctFRef(TStm[] par) : base()
+    { fns = par; }
+
+    protected internal DrctFRef() : base() { }
+
+    public IEnumerable<ExprParser.OptExprBase> GetRefs()
+    {
+      // The sequence is lazy, so each enumeration creates new literal objects.
+      return fns.Select(a => new ExprParser.OptSLiteralExpr(a) as ExprParser.OptExprBase);
+    }
+  }
+}
