@@ -138,6 +138,99 @@ namespace ExprParser
 	}
 	#endregion
 	
+	#region OptNFuncExpr
+	/// <summary>
+	/// Base for number-valued built-in functions, the numeric counterpart of OptSFuncExpr: its
+	/// arguments are in par.
+	/// </summary>
+	public abstract class OptNFuncExpr : OptNExprBase, IOptFuncExpr
+	{
+		public OptExprBase[] par = default(OptExprBase[]);
+		public string name = "";
+		
+		public abstract Type[] GetTps();
+		public abstract void CheckParams();
+		
+		/// <summary>
+		/// The argument count must match GetTps; an argument whose type is already known must be
+		/// the one asked for. typeof(object), asked or known, is checked by Calc at run time.
+		/// </summary>
+		public void CheckParamsBase()
+		{
+			var tps = GetTps();
+			if (par.Length != tps.Length)
+				throw new InvalidFuncParamCountException(this, name, tps.Length, par.Length);
+			for (var i = 0; i < tps.Length; i++)
+			{
+				var t = par[i].GetResType();
+				if (tps[i] != typeof(object) && t != typeof(object) && t != tps[i])
+					throw new InvalidFuncParamTypesException(this, name, i, tps[i], t);
+			}
+		}
+		
+		public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
+		{
+			return par.SelectMany(a => a.GetVarNames(nn, ns, no));
+		}
+		
+		internal IOptExpr TransformAllSubExprs(Func<IOptExpr, IOptExpr> f)
+		{
+			for (var i = 0; i < par.Length; i++)
+				par[i] = f(par[i]) as OptExprBase;
+			return this;
+		}
+		
+		public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
+		{
+			return TransformAllSubExprs(a => a.FixVarExprs(sn, ss, so, nn, ns, no));
+		}
+		
+		public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no)
+		{
+			return TransformAllSubExprs(a => a.UnFixVarExprs(nn, ns, no));
+		}
+		
+		public override IOptExpr FinalFixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
+		{
+			return TransformAllSubExprs(a => a.FinalFixVarExprs(sn, ss, so, nn, ns, no));
+		}
+		
+		public override IOptExpr Openup()
+		{
+			return TransformAllSubExprs(a => a.Openup());
+		}
+		
+		/// <summary>
+		/// Runs the argument calculators, left to right; derived functions append their own Calc.
+		/// </summary>
+		public override Action GetCalc()
+		{
+			return Delegate.Combine(PABCSystem_implementation______.PABCSystem_implementation______.ConvertAll(par, a => a.GetCalc() as Delegate)) as Action;
+		}
+		
+		/// <summary>
+		/// With every argument a literal the function runs once now and a number literal takes
+		/// its place.
+		/// </summary>
+		public override IOptExpr Optimize()
+		{
+			TransformAllSubExprs(a => a.Optimize().Openup().Optimize());
+			CheckParams();
+			if (par.All(a => a is IOptLiteralExpr))
+			{
+				GetCalc()();
+				return new OptNLiteralExpr(res);
+			}
+			return this;
+		}
+		
+		public override string ToString()
+		{
+			return $"{name}({PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(par, ",")})";
+		}
+	}
+	#endregion
+	
 	#region UnOptVarExpr
 	/// <summary>
 	/// A variable known only by name, not yet bound to a storage slot. It counts as untyped until

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using System.Text;
+using PABCSystem;
 
 namespace ExprParser
 {
@@ -135,12 +136,12 @@ namespace ExprParser
                 var res = new OptOMltExpr();
                 var lit = 1.0;
                 foreach (var i in Positive)
-                    if (i is OptNExprBase n)
+                    if (i is OptNLiteralExpr n)
                         lit *= n.res;
                     else
                         res.Positive.Add(i);
                 foreach (var i in Negative)
-                    if (i is OptNExprBase n)
+                    if (i is OptNLiteralExpr n)
                         lit /= n.res;
                     else
                         res.Negative.Add(i);

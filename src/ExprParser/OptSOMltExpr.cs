@@ -93,10 +93,10 @@ namespace ExprParser
                         newp.Positive.Add(OptExprBase.AsDefinitelyNumExpr(i, () => throw new CannotMltALotStringsException(this, res.Base, i)) as OptNExprBase);
                 // Folds the old count into the new numeric product, splicing its factors if it is
                 // itself a product, so no nested product remains.
-                if (res.Positive is OptNNMltExpr u)
+                if (Positive is OptNNMltExpr u)
                     newp.Positive.AddRange(u.Positive);
                 else
-                    newp.Positive.Add(res.Positive);
+                    newp.Positive.Add(Positive as OptNExprBase ?? OptExprBase.AsDefinitelyNumExpr(Positive, null) as OptNExprBase);
                 res.Positive = newp;
                 return res;
             }

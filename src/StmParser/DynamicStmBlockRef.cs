@@ -26,6 +26,9 @@ namespace StmParser
             return Source.GetCalc(); // Должна выполниться динамическая подстановка имени файла для итогового строчного значения
         }
 
+        /// <summary>The expression that names the target, for the loader to follow</summary>
+        internal ExprParser.OptExprBase Target => (Source as DInputSValue).ExprWrapper.GetMain();
+
         internal override StmBlock GetBlock(ExecutingContext ec)
         {
             StmBlock res = null;
@@ -45,7 +48,7 @@ namespace StmParser
 
                 // The lookup uses the fully built name, so the same label reached from files in
                 // different directories can resolve to different blocks.
-                if (!ec.Owner.StmBlocks.TryGetValue(fname, out res))
+                if (!ec.Owner.StmBlocks.TryGetValue(new FileInfo(fname).FullName, out res))
                     throw new LabelNotFoundException(ec.Owner, fname);
             }
 

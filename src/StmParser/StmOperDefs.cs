@@ -53,10 +53,10 @@ namespace StmParser
             // reach the cast.
             if (kk < 1 || kk > 254) throw new InvalidKeyCodeException(Owner, kk);
 
-            // A nonzero IsDown sends flag 2, the key-up flag of keybd_event, and zero sends a
-            // press; so the second parameter set to 1 means release, not down.
+            // A nonzero IsDown sends a press, and zero sends flag 2, the key-up flag of
+            // keybd_event, as OperMouse does with IsPressed.
             keybd_event((byte)kk, (byte)0,
-                  NumToInt(IsDown.res)!=0 ? 2u : 0u, 0);
+                  NumToInt(IsDown.res)!=0 ? 0u : 2u, 0);
         }
 
         public override Action<ExecutingContext> GetCalc()
@@ -422,7 +422,7 @@ namespace StmParser
         }
     }
 
-    public class OperCall : OperStmBase, ICallOper
+    public class OperCall : OperStmBase, ICallOper, IFileRefStm
     {
         public StmBlockRef CalledBlock;
         public StmBlock next;
@@ -437,6 +437,11 @@ namespace StmParser
         public void SetNext(StmBlock n)
         {
             next = n;
+        }
+
+        public System.Collections.Generic.IEnumerable<ExprParser.OptExprBase> GetRefs()
+        {
+            yield return ((DynamicStmBlockRef)CalledBlock).Target;
         }
 
         protected internal OperCall() : base() { }
@@ -459,7 +464,7 @@ namespace StmParser
 
     }
 
-    public class OperCallIf : OperStmBase, ICallOper
+    public class OperCallIf : OperStmBase, ICallOper, IFileRefStm
     {
         public StmBlockRef CalledBlock1;
         public StmBlockRef CalledBlock2;
@@ -476,11 +481,20 @@ namespace StmParser
 
         public StmBlock next;
 
+        /// <summary>
+        /// The comparisons in the order of CallCompareKind and JumpCompareKind; any other text
+        /// gives -1, which compares as false.
+        /// </summary>
+        internal static readonly string[] CompareOps = { "=", "<", ">", "<=", ">=" };
+
         public OperCallIf(StmBlock sb, T_OperCallIf[] par) : base()
         {
-            // Parameters 4 and 5 hold the true and false targets; this constructor sets neither
-            // the compared expressions nor compr.
+            // callif <left> <op> <right> <target if true> <target if false>
             if (par.Length < 6) throw new InsufficientOperParamCount(Owner, 6, par);
+
+            LeftExpr = ExprParser.OptExprWrapper.FromExpr(ExprParser.Expr.FromString(par[1]), sb.NumVarNames, sb.StrVarNames, null);
+            compr = (CallCompareKind)Array.IndexOf(CompareOps, par[2]);
+            RightExpr = ExprParser.OptExprWrapper.FromExpr(ExprParser.Expr.FromString(par[3]), sb.NumVarNames, sb.StrVarNames, null);
 
             CalledBlock1 = new DynamicStmBlockRef(new DInputSValue(par[4], sb));
             CalledBlock2 = new DynamicStmBlockRef(new DInputSValue(par[5], sb));
@@ -489,6 +503,12 @@ namespace StmParser
         public void SetNext(StmBlock n)
         {
             next = n;
+        }
+
+        public System.Collections.Generic.IEnumerable<ExprParser.OptExprBase> GetRefs()
+        {
+            yield return ((DynamicStmBlockRef)CalledBlock1).Target;
+            yield return ((DynamicStmBlockRef)CalledBlock2).Target;
         }
 
         protected internal OperCallIf() : base() { }
@@ -547,7 +567,7 @@ namespace StmParser
         }
     }
 
-    public class OperJump : OperStmBase, IJumpOper
+    public class OperJump : OperStmBase, IJumpOper, IFileRefStm
     {
         public StmBlockRef CalledBlock;
 
@@ -555,6 +575,11 @@ namespace StmParser
         {
             if (par.Length < 2) throw new InsufficientOperParamCount(Owner, 2, par);
             CalledBlock = new DynamicStmBlockRef(new DInputSValue(par[1], sb));
+        }
+
+        public System.Collections.Generic.IEnumerable<ExprParser.OptExprBase> GetRefs()
+        {
+            yield return ((DynamicStmBlockRef)CalledBlock).Target;
         }
 
         protected internal OperJump() : base() { }
@@ -572,7 +597,7 @@ namespace StmParser
         }
     }
 
-    public class OperJumpIf : OperStmBase, IJumpOper
+    public class OperJumpIf : OperStmBase, IJumpOper, IFileRefStm
     {
         public StmBlockRef CalledBlock1;
         public StmBlockRef CalledBlock2;
@@ -589,10 +614,20 @@ namespace StmParser
 
         public OperJumpIf(StmBlock sb, T_OperJumpIf[] par) : base()
         {
+            // jumpif <left> <op> <right> <target if true> <target if false>, as callif
             if (par.Length < 6) throw new InsufficientOperParamCount(Owner, 6, par);
 
+            LeftExpr = ExprParser.OptExprWrapper.FromExpr(ExprParser.Expr.FromString(par[1]), sb.NumVarNames, sb.StrVarNames, null);
+            compr = (JumpCompareKind)Array.IndexOf(OperCallIf.CompareOps, par[2]);
+            RightExpr = ExprParser.OptExprWrapper.FromExpr(ExprParser.Expr.FromString(par[3]), sb.NumVarNames, sb.StrVarNames, null);
             CalledBlock1 = new DynamicStmBlockRef(new DInputSValue(par[4], sb));
             CalledBlock2 = new DynamicStmBlockRef(new DInputSValue(par[5], sb));
+        }
+
+        public System.Collections.Generic.IEnumerable<ExprParser.OptExprBase> GetRefs()
+        {
+            yield return ((DynamicStmBlockRef)CalledBlock1).Target;
+            yield return ((DynamicStmBlockRef)CalledBlock2).Target;
         }
 
         protected internal OperJumpIf() : base() { }
@@ -684,7 +719,7 @@ namespace StmParser
         }
     }
 
-    public class OperSleep : OperStmBase, IJumpOper
+    public class OperSleep : OperStmBase
     {
         public InputNValue Duration;
 
@@ -716,7 +751,7 @@ namespace StmParser
         }
     }
 
-    public class OperRandom : OperStmBase, IJumpOper
+    public class OperRandom : OperStmBase
     {
         public TStm vname; // имя переменной
 

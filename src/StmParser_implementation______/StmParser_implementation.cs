@@ -12,6 +12,32 @@ using static StmParser_implementation______.StmParser_implementation______;
 
 namespace StmParser_implementation______
 {
+public static class StmParser_implementation______
+{
+/// <summary>
+/// Splits text at separator, except inside double quotes, which stay in the pieces. count is the
+/// most pieces, the last keeping the rest of the text; -1 sets no limit. Empty pieces are kept.
+/// </summary>
+public static string[] SmartSplit(string text, char separator, int count)
+{
+  var res = new List<string>();
+  var start = 0;
+  var quoted = false;
+  for (var i = 0; i < text.Length && res.Count + 1 != count; i++)
+  {
+    if (text[i] == '"')
+      quoted = !quoted;
+    else if (text[i] == separator && !quoted)
+    {
+      res.Add(text.Substring(start, i - start));
+      start = i + 1;
+    }
+  }
+  res.Add(text.Substring(start));
+  return res.ToArray();
+}
+}
+
 public class ScriptLoader
 {
 public StmParser.Script ScriptTarget;
@@ -111,6 +137,7 @@ public void LoadScript(StmParser.StmBlock parent, string fileName)
   
   // The trailing block is always stored, even if empty, so a file ending in a label or call still
   // has the block others point to.
+  b1.fname = fname;
   b1.Seal();
   this.ScriptTarget.StmBlocks.Add(file_c, b1);
 }
@@ -149,6 +176,11 @@ static ScriptContext()
 
 namespace ScriptExecutor
 {
+/// <summary>
+/// The shape of GetKeyState: a virtual-key code in, its state out.
+/// </summary>
+public delegate byte cj(byte nVirtKey);
+
 public class ScriptRunner
 {
 public ScriptContext Context;
@@ -335,7 +367,7 @@ public void EnsureStrings()
 internal void Start()
 {
   // Blocks until the script window closes, then ends the program.
-  new ScriptExecutor.ScriptExecutionForm(this.path + @"\main.sac");
+  new ScriptExecutor.ScriptExecutionForm(this.path + @"\Main.sac");
   PABCSystem.PABCSystem.Halt();
 }
 internal ScriptFile(string fname)
@@ -355,6 +387,8 @@ static ScriptFile()
 
 namespace SAC
 {
+public delegate void cr();
+
 public class ConsoleLine
 {
 public int CursorRow;
