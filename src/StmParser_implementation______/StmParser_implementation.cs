@@ -220,7 +220,7 @@ public void RunScript()
 }
 public void ShowSuspended()
 {
-  this.OutputBox.Text = "Susp";
+  this.OutputBox.Invoke(new SAC.cr(() => this.OutputBox.Text = "Susp"));
 }
 public void MonitorPause()
 {
@@ -241,7 +241,7 @@ public void MonitorPause()
       // The state is checked again because the script can suspend or resume itself between the
       // waits.
       if ((this.Context.Form.ScriptThread.ThreadState & ThreadState.Suspended) == ThreadState.Suspended) this.Context.Form.ScriptThread.Resume();
-      this.OutputBox.Text = "Resm";
+      this.OutputBox.Invoke(new SAC.cr(() => this.OutputBox.Text = "Resm"));
       while (((this.NGetKeyState(this.Context.Form.pause_btm) & 0x80) == 0x0) && (this.Context.Form.ScriptThread.ThreadState & ThreadState.Suspended) != ThreadState.Suspended)
       {
         Sleep(1);
@@ -251,7 +251,7 @@ public void MonitorPause()
         Sleep(1);
       }
       if ((this.Context.Form.ScriptThread.ThreadState & ThreadState.Suspended) != ThreadState.Suspended) this.Context.Form.ScriptThread.Suspend();
-      this.OutputBox.Text = "Susp";
+      ShowSuspended();
     }
     catch (Exception ee)
     {
