@@ -132,7 +132,7 @@ namespace ExprParser
 		public override string ToString()
 		{{
 			var s = "";
-			s = "{s}" + $"{name}({PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Arguments, ",")})";
+			s = $"{s}" + $"{name}({PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Arguments, ",")})";
 			return s;
 		}}
 	}

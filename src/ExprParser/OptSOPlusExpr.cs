@@ -75,7 +75,7 @@ namespace ExprParser
 				//Так что сворачиваем их в одну строку и this возвращоем как литерал string
 				var strings=new System.Text.StringBuilder();
 				foreach(var o in Positive)
-					strings.Append(o.GetRes().ToString());
+					strings.Append(o.GetRes() is double d ? d.ToString(OptExprBase.nfi) : o.GetRes());
 				return new OptSLiteralExpr(strings.ToString());
 				
 			}else
@@ -104,7 +104,7 @@ namespace ExprParser
 					if(o is IOptLiteralExpr)
 				{
 					open_strings=true;
-					strings.Append(o.GetRes().ToString());
+					strings.Append(o.GetRes() is double d ? d.ToString(OptExprBase.nfi) : o.GetRes());
 				}
 				else
 				{

@@ -172,7 +172,7 @@ res+=Positive[i].res;
 		public override string ToString ()
 		{
 			var res="";
-			res=$"( [{string.Join("+",Positive)}]] )";
+			res=$"( [{string.Join("+",Positive)}] )";
 			return res;
 		}
 		
