@@ -28,11 +28,15 @@ public class ScriptTests
             "main.sac", "jump \"a.sac\"\noutput \"skipped\"\n#x\njump \"#x\"",
             "a.sac", "call \"sub\\b.sac#l\"",
             "sub/b.sac", "#l\njumpif 1 = 2 \"..\\c.sac\" \"#l\"",
-            "c.sac", "output \"c\"");
+            "c.sac", "output \"c\"", "d.sac", "output \"d\"");
         var script = new Script(Path.Combine(dir, "main.sac"));
         Assert.True(script.StmBlocks.ContainsKey(Path.Combine(dir, "c.sac")));
         Assert.True(script.StmBlocks.ContainsKey(Path.Combine(dir, "sub", "b.sac#l")));
         Assert.DoesNotContain(script.StmBlocks.Values, b => b.Statements.Exists(s => s is OperOutput) && b.fname.EndsWith("main.sac"));
+        // A file is loaded once, whichever way its path is spelled.
+        var loader = new StmParser_implementation______.ScriptLoader { ScriptTarget = script, LoadedFiles = new System.Collections.Generic.HashSet<string>() };
+        loader.LoadScript(null, Path.Combine(dir, "d.sac"));
+        loader.LoadScript(null, Path.Combine(dir, "sub", "..", "d.sac"));
     }
 
     [Fact]

@@ -50,9 +50,10 @@ public void LoadScript(StmParser.StmBlock parent, string fileName)
 {
   StmParser.StmBlock x = parent;
   string f = fileName;
-  // A file already in LoadedFiles is skipped, so repeated or circular references load once;
+  // A file whose full path is already in LoadedFiles is skipped, so repeated or circular references
+  // load once, however they spell it;
   // LoadedFiles must be set before the first call.
-  if (!LoadedFiles.Add(f))
+  if (!LoadedFiles.Add(new FileInfo(f).FullName))
   {
     return ;
   }
@@ -516,7 +517,7 @@ internal object AskUser()
     }
     
     Writeln($"-1/back : Go to root");
-    y.CursorRow = y.CursorRow + (!first ? 3 : 2);
+    y.CursorRow = y.CursorRow + (!first ? 2 : 1);
     first = false;
   }
   
