@@ -167,8 +167,8 @@ namespace StmParser
             // extra buttons; 3 and any other value raise an error.
             switch (kk)
             {
-                // In this statement a nonzero second value presses and zero releases, the reverse
-                // of OperKey.
+                // In this statement a nonzero second value presses and zero releases, as in
+                // OperKey.
                 case 1: mouse_event((uint)(NumToInt(IsPressed.res) != 0 ? 0x2u : 0x4u), 0, 0, 0, 0); break;
                 case 2: mouse_event((uint)(NumToInt(IsPressed.res) != 0 ? 0x8u : 0x10u), 0, 0, 0, 0); break;
                 case 4: mouse_event((uint)(NumToInt(IsPressed.res) != 0 ? 0x20u : 0x40u), 0, 0, 0, 0); break;
