@@ -191,7 +191,7 @@ namespace ExprParser
 
                 // The numeric factors are multiplied first and rounded once: "ab" times 1.5 times
                 // 2 gives three copies, not two.
-                var RRH = new BigInteger(rhs + .5);
+                var RRH = new BigInteger(Math.Floor(rhs + .5));
                 // Rounding a large negative count, e.g. -0.4 + .5, can still give 0, so only
                 // counts below -0.5 reach this check.
                 if (RRH < 0)
@@ -202,7 +202,7 @@ namespace ExprParser
                 if (RRLength > int.MaxValue)
                     throw new TooBigStringException(this, RRLength);
                 var sb = new StringBuilder((int)RRLength);
-                for (int i = 1, m = (int)RRH; i <= m; i++)
+                for (int i = 1, m = lhs.Length == 0 ? 0 : (int)RRH; i <= m; i++)
                     sb.Append(lhs);
                 res = sb.ToString();
             }

@@ -38,9 +38,9 @@ namespace ExprParser
 			{
 				var td1 = this.Base.res;
 				var td2 = this.Positive.res;
-				// Rounds the count to the nearest whole number by adding 0.5 and truncating: 2.5
+				// Rounds the count to the nearest whole number by adding 0.5 and rounding down: 2.5
 				// gives 3, 2.4 gives 2.
-				var bi = new System.Numerics.BigInteger(td2 + 0.5);
+				var bi = new System.Numerics.BigInteger(System.Math.Floor(td2 + 0.5));
 				if ( bi < new System.Numerics.BigInteger(0) )
 				{
 					throw new CanNotMltNegStringException(this, bi);
@@ -54,7 +54,7 @@ namespace ExprParser
 				}
 				// Capacity is set to the exact final length, so the builder never has to grow.
 				var sb = new System.Text.StringBuilder((int)bi1);
-				for ( var j = 1; j <= ( (int)bi ); j += 1 )
+				for ( var j = 1; j <= ( td1.Length == 0 ? 0 : (int)bi ); j += 1 )
 				{
 					sb.Append(td1);
 				}
@@ -171,7 +171,7 @@ namespace ExprParser
 			// current values.
 			var td1 = this.Base.res;
 			var td2 = this.Positive.res;
-			var bi = new System.Numerics.BigInteger(td2 + 0.5);
+			var bi = new System.Numerics.BigInteger(System.Math.Floor(td2 + 0.5));
 			if ( bi < new System.Numerics.BigInteger(0) )
 			{
 				throw new CanNotMltNegStringException(this, bi);
@@ -182,7 +182,7 @@ namespace ExprParser
 				throw new TooBigStringException(this, bi1);
 			}
 			var sb = new System.Text.StringBuilder((int)bi1);
-			for ( var j = 1; j <= ( (int)bi ); j += 1 )
+			for ( var j = 1; j <= ( td1.Length == 0 ? 0 : (int)bi ); j += 1 )
 			{
 				sb.Append(td1);
 			}

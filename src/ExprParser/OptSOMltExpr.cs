@@ -121,7 +121,7 @@ namespace ExprParser
             }
             if (!(rhs is double))
                 throw new CannotMltALotStringsException(this, Base, rhs);
-            var RRH = new BigInteger((double)rhs + .5);
+            var RRH = new BigInteger(Math.Floor((double)rhs + .5));
             if (RRH < 0)
                 throw new CanNotMltNegStringException(this, RRH);
             var RRLength = RRH * lhs.Length;
@@ -130,7 +130,7 @@ namespace ExprParser
             if (RRLength > int.MaxValue)
                 throw new TooBigStringException(this, RRLength);
             var sb = new StringBuilder((int)RRLength);
-            for (int i = 1, m = (int)RRH; i <= m; i++)
+            for (int i = 1, m = lhs.Length == 0 ? 0 : (int)RRH; i <= m; i++)
                 sb.Append(lhs);
             res = sb.ToString();
         }
