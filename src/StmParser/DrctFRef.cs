@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using TStm = System.String;
-using TFileMode = System.IO.FileMode; // тип режима открытия файла
-using TFileAccess = System.IO.FileAccess; // тип прав доступа к файлу
-using TFileShare = System.IO.FileShare; // тип прав доступа к файлу другим процессам
-
 namespace StmParser
 {
   public class DrctFRef : DrctStmBase, IFileRefStm
@@ -16,7 +11,7 @@ namespace StmParser
     /// </summary>
     public string[] fns; // Имена файлов, векторная и динамическая подстановка на которых ещё не выполнена
 
-    public DrctFRef(TStm[] par) : base()
+    public DrctFRef(string[] par) : base()
     { fns = par; }
 
     protected internal DrctFRef() : base() { }

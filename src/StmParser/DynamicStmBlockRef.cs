@@ -1,12 +1,6 @@
 using System;
 using System.IO;
 
-using TStm = System.String;
-using T_OperKeyUp = System.String;
-using T_OperKeyDown = System.String;
-using T_OperCallIf = System.String;
-using T_OperJumpIf = System.String;
-
 
 namespace StmParser
 {

@@ -4,21 +4,6 @@ using System.Threading;
 using System.Numerics;
 using System.IO;
 using PABCSystem;
-using TRandom = System.Double;
-
-using TStm = System.String; // stm-текст обрабатываемой программы
-using PABCBigInteger = System.Numerics.BigInteger;
-using PABCBigIntegerN = System.Numerics.BigInteger;
-using BigInteger = System.Numerics.BigInteger;
-using Boolean = System.Boolean;
-using TColor = System.Int32;
-using TFileMode = System.IO.FileMode; // тип режима открытия файла
-using TFileAccess = System.IO.FileAccess; // тип прав доступа к файлу
-using TFileShare = System.IO.FileShare; // тип прав доступа к файлу другим процессам
-using T_OperKeyUp = System.String;
-using T_OperKeyDown = System.String;
-using T_OperCallIf = System.String;
-using T_OperJumpIf = System.String;
 
 
 namespace StmParser
@@ -36,7 +21,7 @@ namespace StmParser
               uint dwExtraInfo
             );
 
-        public OperKey(StmBlock sb, T_OperKeyUp[] par) : base()
+        public OperKey(StmBlock sb, string[] par) : base()
         {
             if (par.Length < 3) throw new InsufficientOperParamCount(Owner, 3, par);
 
@@ -79,7 +64,7 @@ namespace StmParser
               uint dwFlags,
               uint dwExtraInfo
             );
-        public OperKeyDown(StmBlock sb, T_OperKeyDown[] par) : base()
+        public OperKeyDown(StmBlock sb, string[] par) : base()
         {
             if (par.Length < 2) throw new InsufficientOperParamCount(Owner, 2, par);
 
@@ -113,7 +98,7 @@ namespace StmParser
               uint dwFlags,
               uint dwExtraInfo
             );
-        public OperKeyUp(StmBlock sb, T_OperKeyUp[] par) : base()
+        public OperKeyUp(StmBlock sb, string[] par) : base()
         {
             if (par.Length < 2) throw new InsufficientOperParamCount(Owner, 2, par);
 
@@ -150,7 +135,7 @@ namespace StmParser
               uint dwData, // wheel movement
               uint dwExtraInfo // application-defined information
         );
-        public OperMouse(StmBlock sb, T_OperKeyUp[] par) : base()
+        public OperMouse(StmBlock sb, string[] par) : base()
         {
             if (par.Length < 3) throw new InsufficientOperParamCount(Owner, 3, par);
 
@@ -197,7 +182,7 @@ namespace StmParser
               uint dwExtraInfo // application-defined information
         );
 
-        public OperMouseDown(StmBlock sb, T_OperKeyUp[] par) : base()
+        public OperMouseDown(StmBlock sb, string[] par) : base()
         {
             if (par.Length < 2) throw new InsufficientOperParamCount(Owner, 2, par);
 
@@ -242,7 +227,7 @@ namespace StmParser
               uint dwExtraInfo // application-defined information
         );
 
-        public OperMouseUp(StmBlock sb, T_OperKeyUp[] par) : base()
+        public OperMouseUp(StmBlock sb, string[] par) : base()
         {
             if (par.Length < 2) throw new InsufficientOperParamCount(Owner, 2, par);
 
@@ -281,7 +266,7 @@ namespace StmParser
         [DllImport("User32.dll")]
         public static extern void SetCursorPos(int x, int y);
 
-        public OperMousePos(StmBlock sb, T_OperKeyUp[] par) : base()
+        public OperMousePos(StmBlock sb, string[] par) : base()
         {
             if (par.Length < 3) throw new InsufficientOperParamCount(Owner, 3, par);
 
@@ -307,14 +292,14 @@ namespace StmParser
     public class OperGetKey : OperStmBase
     {
         public InputNValue KeyCode;
-        public TStm vname; // имя переменной-результата
+        public string vname; // имя переменной-результата
 
         [DllImport("User32.dll")]
         public static extern byte GetKeyState(
                 byte nVirtKey   // virtual-key code
         );
 
-        public OperGetKey(StmBlock sb, T_OperKeyUp[] par) : base()
+        public OperGetKey(StmBlock sb, string[] par) : base()
         {
             if (vname == null) vname = "";
 
@@ -350,14 +335,14 @@ namespace StmParser
     public class OperGetKeyTrigger : OperStmBase
     {
         public InputNValue KeyCode;
-        public TStm vname; // имя переменной-результата
+        public string vname; // имя переменной-результата
 
         [DllImport("User32.dll")]
         public static extern byte GetKeyState(
                 byte nVirtKey   // virtual-key code
         );
 
-        public OperGetKeyTrigger(StmBlock sb, T_OperKeyUp[] par) : base()
+        public OperGetKeyTrigger(StmBlock sb, string[] par) : base()
         {
             if (vname == null) vname = "";
 
@@ -392,12 +377,12 @@ namespace StmParser
 
     public partial class OperGetMousePos : OperStmBase
     {
-        public TStm x, y; // имя переменной-результата
+        public string x, y; // имя переменной-результата
 
         [DllImport("User32.dll")]
         public static unsafe extern void GetCursorPos(MiscData.Point* p);
 
-        public OperGetMousePos(StmBlock sb, T_OperKeyUp[] par) : base()
+        public OperGetMousePos(StmBlock sb, string[] par) : base()
         {
             if (x == null) x = "";
             if (y == null) y = "";
@@ -427,7 +412,7 @@ namespace StmParser
         public StmBlockRef CalledBlock;
         public StmBlock next;
 
-        public OperCall(StmBlock sb, T_OperCallIf[] par) : base()
+        public OperCall(StmBlock sb, string[] par) : base()
         {
             if (par.Length < 2) throw new InsufficientOperParamCount(Owner, 2, par);
 
@@ -487,7 +472,7 @@ namespace StmParser
         /// </summary>
         internal static readonly string[] CompareOps = { "=", "<", ">", "<=", ">=" };
 
-        public OperCallIf(StmBlock sb, T_OperCallIf[] par) : base()
+        public OperCallIf(StmBlock sb, string[] par) : base()
         {
             // callif <left> <op> <right> <target if true> <target if false>
             if (par.Length < 6) throw new InsufficientOperParamCount(Owner, 6, par);
@@ -571,7 +556,7 @@ namespace StmParser
     {
         public StmBlockRef CalledBlock;
 
-        public OperJump(StmBlock sb, T_OperCallIf[] par) : base()
+        public OperJump(StmBlock sb, string[] par) : base()
         {
             if (par.Length < 2) throw new InsufficientOperParamCount(Owner, 2, par);
             CalledBlock = new DynamicStmBlockRef(new DInputSValue(par[1], sb));
@@ -612,7 +597,7 @@ namespace StmParser
           less_equ = JumpCompareKind.less_equ,
           more_equ = JumpCompareKind.more_equ;
 
-        public OperJumpIf(StmBlock sb, T_OperJumpIf[] par) : base()
+        public OperJumpIf(StmBlock sb, string[] par) : base()
         {
             // jumpif <left> <op> <right> <target if true> <target if false>, as callif
             if (par.Length < 6) throw new InsufficientOperParamCount(Owner, 6, par);
@@ -723,7 +708,7 @@ namespace StmParser
     {
         public InputNValue Duration;
 
-        public OperSleep(StmBlock sb, T_OperKeyUp[] par) : base()
+        public OperSleep(StmBlock sb, string[] par) : base()
         {
             if (par.Length < 2) throw new InsufficientOperParamCount(Owner, 2, par);
             Duration = new DInputNValue(par[1], sb);
@@ -739,7 +724,7 @@ namespace StmParser
             if (double.IsNaN(nv) || double.IsInfinity(nv)) throw new ExprParser.CannotConvertToIntException(Duration, nv);
             // The BigInteger conversion truncates toward zero, so 2.9 sleeps 2 milliseconds and
             // -0.5 becomes 0 and is allowed.
-            var x = new PABCBigIntegerN(nv);
+            var x = new BigInteger(nv);
             // The range check on the BigInteger prevents an overflow in the int cast below.
             if (x < 0 || x > int.MaxValue) throw new InvalidSleepLengthException(ec.Owner, x);
             PABCSystem.PABCSystem.Sleep((int)x);
@@ -753,9 +738,9 @@ namespace StmParser
 
     public class OperRandom : OperStmBase
     {
-        public TStm vname; // имя переменной
+        public string vname; // имя переменной
 
-        public OperRandom(StmBlock sb, T_OperKeyUp[] par) : base()
+        public OperRandom(StmBlock sb, string[] par) : base()
         {
             if (vname == null) vname = "";
 
@@ -784,7 +769,7 @@ namespace StmParser
     {
         public InputSValue OutputValue;
 
-        public OperOutput(StmBlock sb, T_OperKeyUp[] par) : base()
+        public OperOutput(StmBlock sb, string[] par) : base()
         {
             if (par.Length < 2) throw new InsufficientOperParamCount(Owner, 2, par);
             OutputValue = new DInputSValue(par[1], sb);
