@@ -177,16 +177,11 @@ static ScriptContext()
 
 namespace ScriptExecutor
 {
-/// <summary>
-/// The shape of GetKeyState: a virtual-key code in, its state out.
-/// </summary>
-public delegate byte cj(byte nVirtKey);
-
 public class ScriptRunner
 {
 public ScriptContext Context;
 public System.Windows.Forms.RichTextBox OutputBox;
-public cj NGetKeyState;
+public Func<byte, byte> NGetKeyState;
 public void InitState()
 {
 }
@@ -221,7 +216,7 @@ public void RunScript()
 }
 public void ShowSuspended()
 {
-  this.OutputBox.Invoke(new SAC.cr(() => this.OutputBox.Text = "Susp"));
+  this.OutputBox.Invoke(new Action(() => this.OutputBox.Text = "Susp"));
 }
 public void MonitorPause()
 {
@@ -242,7 +237,7 @@ public void MonitorPause()
       // The state is checked again because the script can suspend or resume itself between the
       // waits.
       if ((this.Context.Form.ScriptThread.ThreadState & ThreadState.Suspended) == ThreadState.Suspended) this.Context.Form.ScriptThread.Resume();
-      this.OutputBox.Invoke(new SAC.cr(() => this.OutputBox.Text = "Resm"));
+      this.OutputBox.Invoke(new Action(() => this.OutputBox.Text = "Resm"));
       while (((this.NGetKeyState(this.Context.Form.pause_btm) & 0x80) == 0x0) && (this.Context.Form.ScriptThread.ThreadState & ThreadState.Suspended) != ThreadState.Suspended)
       {
         Sleep(1);
@@ -306,7 +301,7 @@ internal ScriptExecutionForm(string entry_point, bool debug)
     cw.Context.Form.Controls.Add(cw.OutputBox);
     cw.OutputBox.Text = "Susp";
     this.ScriptEngine.susp_called = (StmParser.SuspendedHandler) Delegate.Combine(this.ScriptEngine.susp_called, new StmParser.SuspendedHandler(cw.ShowSuspended));
-    cw.NGetKeyState = new cj(GetKeyState);
+    cw.NGetKeyState = new Func<byte, byte>(GetKeyState);
     this.pause_thr = new Thread(cw.MonitorPause);
     this.pause_thr.Start();
     // Blocks until the window closes, so the constructor returns only then.
@@ -388,8 +383,6 @@ static ScriptFile()
 
 namespace SAC
 {
-public delegate void cr();
-
 public class ConsoleLine
 {
 public int CursorRow;
@@ -527,7 +520,7 @@ internal object AskUser()
     y.CursorRow = y.CursorRow + (1);
   }
   
-  var reset = new cr(y.ClearLine);
+  var reset = new Action(y.ClearLine);
   while (true)
   {
     var z = new NameMatcher();
