@@ -35,11 +35,8 @@ namespace PABCSystem
             return Console.ReadLine() ?? "";
         }
 
-        /// <summary>c repeated n times.</summary>
-        public static string uo(char c, int n) => n > 0 ? new string(c, n) : "";
-
-        /// <summary>s followed by n.</summary>
-        public static string un(string s, int n) => s + n;
+        /// <summary>c repeated n times; "" when n is 0 or less.</summary>
+        public static string StringOfChar(char c, int n) => n > 0 ? new string(c, n) : "";
 
         public static string JoinIntoString<T>(this IEnumerable<T> s, string sep) => PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(s, sep);
     }
@@ -58,8 +55,6 @@ namespace PABCSystem_implementation______
         public static bool IsDigit(char c) => char.IsDigit(c);
 
         public static bool IsLetter(char c) => char.IsLetter(c);
-
-        public static IEnumerable<T> ux<T>(IEnumerable<T> a, IEnumerable<T> b) => a.Concat(b);
 
         /// <summary>s with every occurrence of each of the texts removed.</summary>
         public static string Remove(string s, string[] texts) => texts.Aggregate(s, (r, t) => r.Replace(t, ""));

@@ -844,7 +844,7 @@ namespace ExprParser
         public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
         {
             var a = new VarNameContext(nn, ns, no);
-            return PABCSystem_implementation______.PABCSystem_implementation______.ux<string>(Positive.SelectMany(a.GetPositiveVarNames), Negative.SelectMany(a.GetNegativeVarNames));
+            return Positive.SelectMany(a.GetPositiveVarNames).Concat(Negative.SelectMany(a.GetNegativeVarNames));
         }
         
         public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)

@@ -125,7 +125,7 @@ public void LoadScript(StmParser.StmBlock parent, string fileName)
           co.SetNext(b1);
           // Return blocks get a generated key built from the path, "#%" and a counter; labels
           // containing '%' are rejected so they can never collide with these.
-          file_c = un(fname + "#%", tmp_n);
+          file_c = fname + "#%" + tmp_n;
           tmp_n++;
         }
         else if (x1 is StmParser.IJumpOper)
@@ -394,7 +394,7 @@ public void ClearLine()
   Console.SetCursorPosition(0, CursorRow);
   // Blanks from CursorRow to the bottom of the window; the -1 keeps the last cell empty so the
   // console does not scroll.
-  Write(uo(' ', (Program.WH - CursorRow) * Program.WW - 1));
+  Write(StringOfChar(' ', (Program.WH - CursorRow) * Program.WW - 1));
   Console.SetCursorPosition(0, CursorRow);
   ;
 }
@@ -463,7 +463,7 @@ internal object AskUser()
     Writeln($"Root: \"{this.root.name}\"");
   }
   
-  Write(uo('=', Program.WW));
+  Write(StringOfChar('=', Program.WW));
   // Header height in rows: name line and separator, plus one when a root line is printed.
   y.CursorRow = this.root != null ? 3 : 2;
   var first = true;
@@ -486,7 +486,7 @@ internal object AskUser()
   {
     if (!first)
     {
-      Write(uo('-', Program.WW));
+      Write(StringOfChar('-', Program.WW));
     }
     
     Writeln("Scripts:");
@@ -506,7 +506,7 @@ internal object AskUser()
   {
     if (!first)
     {
-      Write(uo('-', Program.WW));
+      Write(StringOfChar('-', Program.WW));
     }
     
     Writeln($"-1/back : Go to root");
@@ -516,7 +516,7 @@ internal object AskUser()
   
   if (!first)
   {
-    Write(uo('=', Program.WW));
+    Write(StringOfChar('=', Program.WW));
     y.CursorRow = y.CursorRow + (1);
   }
   
