@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace ExprParser
 {
-	#region OptIFuncExpr
+	#region OptSFuncExpr
 	/// <summary>
 	/// Base for text-valued built-in functions: holds the argument nodes, folds itself into a text
 	/// literal when every argument is a literal, and otherwise evaluates arguments before its own
@@ -20,12 +20,11 @@ namespace ExprParser
 		public abstract void CheckParams();
 		
 		public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
-		{{
-			var l = (this);
+		{
 			// Names are collected from every argument in order, so a variable used twice is
 			// reported twice.
-			return Enumerable.SelectMany(l.Arguments, a => a.GetVarNames(nn, ns, no));
-		}}
+			return Enumerable.SelectMany(Arguments, a => a.GetVarNames(nn, ns, no));
+		}
 		
 		/// <summary>
 		/// Replaces each argument in place with f's result and returns this same node, so callers
@@ -33,62 +32,50 @@ namespace ExprParser
 		/// becomes null through the "as" cast.
 		/// </summary>
 		internal IOptExpr TransformAllSubExprs(Func<IOptExpr, IOptExpr> f)
-		{{
-			var i = 0;
-			var __repeat_i = Arguments.Length-1;
-			// The guard skips the loop when there are no arguments; with an empty array the upper
-			// bound is -1.
-			if (i<=__repeat_i) for(;;)
-			{				Arguments[i] = f(Arguments[i]) as OptExprBase;
-				
-				if (i==__repeat_i) break;
-				i++;
-			}
+		{
+			for (var i = 0; i < Arguments.Length; i++)
+				Arguments[i] = f(Arguments[i]) as OptExprBase;
 			return this;
-		}}
+		}
 		
 		public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
-		{{
-			var l = (this);
-			return l.TransformAllSubExprs(a => a.FixVarExprs(sn, ss, so, nn, ns, no));
-		}}
+		{
+			return TransformAllSubExprs(a => a.FixVarExprs(sn, ss, so, nn, ns, no));
+		}
 		
 		public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no)
-		{{
-			var l = (this);
-			return l.TransformAllSubExprs(a => a.UnFixVarExprs(nn, ns, no));
-		}}
+		{
+			return TransformAllSubExprs(a => a.UnFixVarExprs(nn, ns, no));
+		}
 		
 		public override IOptExpr FinalFixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
-		{{
-			var l = (this);
-			return l.TransformAllSubExprs(a => a.FinalFixVarExprs(sn, ss, so, nn, ns, no));
-		}}
+		{
+			return TransformAllSubExprs(a => a.FinalFixVarExprs(sn, ss, so, nn, ns, no));
+		}
 		
 		public override IOptExpr Openup()
-		{{
-			var l = (this);
-			return l.TransformAllSubExprs(a => a.Openup());
-		}}
+		{
+			return TransformAllSubExprs(a => a.Openup());
+		}
 		
 		public IOptExpr OptimizeFully(IOptExpr a)
-		{{
+		{
 			return a.Optimize().Openup().Optimize();
-		}}
+		}
 		
 		public bool IsLiteral(OptExprBase a)
-		{{
+		{
 			return a is IOptLiteralExpr;
-		}}
+		}
 		
 		#region GetCalc
 		public override Action GetCalc()
-		{{
+		{
 			// Chains the argument calculators into one multicast delegate, so invoking it
 			// evaluates the arguments left to right. Derived functions append their own Calc after
 			// this, which makes the argument results ready before they are read.
 			return Delegate.Combine(PABCSystem_implementation______.PABCSystem_implementation______.ConvertAll(Arguments, a => a.GetCalc() as Delegate)) as Action;
-		}}
+		}
 		#endregion
 
 		
@@ -97,16 +84,9 @@ namespace ExprParser
 		#region Optimize
 		public override IOptExpr Optimize()
 		{
-			IOptExpr res;
-			
-			var check = new Func<IOptExpr,IOptExpr>(a=>{
-				var aa = a;
-				return aa.Optimize().Openup().Optimize();
-			});
-			
 			// Arguments are optimized before CheckParams, so the parameter check sees the
 			// simplified argument nodes.
-			TransformAllSubExprs(check);
+			TransformAllSubExprs(a => a.Optimize().Openup().Optimize());
 			
 			CheckParams();
 			
@@ -123,18 +103,14 @@ namespace ExprParser
 				return r;
 			}
 			
-			res = this;
-			
-			return res;
+			return this;
 		}
 		#endregion
 		
 		public override string ToString()
-		{{
-			var s = "";
-			s = $"{s}" + $"{name}({PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Arguments, ",")})";
-			return s;
-		}}
+		{
+			return $"{name}({PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Arguments, ",")})";
+		}
 	}
 	#endregion
 	
@@ -250,8 +226,7 @@ namespace ExprParser
 		#endregion
 		public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
 		{
-			var l = this;
-			return new[]{ l.name };
+			return new[]{ name };
 		}
 		
 		public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
@@ -262,19 +237,19 @@ namespace ExprParser
 			// binds as numeric.
 			if (nn.Contains(name))
 			{
-				r = new OptNVarExpr { souce = sn, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(nn, name) };
+				r = new OptNVarExpr { source = sn, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(nn, name) };
 			}
 			else
 			if (ns.Contains(name))
 			{
-				r = new OptSVarExpr { souce = ss, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(ns, name) };
+				r = new OptSVarExpr { source = ss, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(ns, name) };
 			}
 			else
 			{
 				// Any name not found in either typed list falls to the untyped slots. If it is
 				// also missing from no, IndexOf yields an index that is not a valid slot, so
 				// callers pass name lists built from this expression's own variables.
-				r = new OptOVarExpr { souce = so, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(no, name) };
+				r = new OptOVarExpr { source = so, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(no, name) };
 			}
 			
 			return r;
@@ -288,17 +263,17 @@ namespace ExprParser
 			// instead of a slot reference.
 			if (nn.Contains(name))
 			{
-				r = new OptNVarExpr { souce = sn, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(nn, name) };
+				r = new OptNVarExpr { source = sn, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(nn, name) };
 			}
 			else
 			if (ns.Contains(name))
 			{
-				r = new OptSVarExpr { souce = ss, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(ns, name) };
+				r = new OptSVarExpr { source = ss, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(ns, name) };
 			}
 			else
 			if (no.Contains(name))
 			{
-				r = new OptOVarExpr { souce = so, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(no, name) };
+				r = new OptOVarExpr { source = so, id = PABCSystem_implementation______.PABCSystem_implementation______.IndexOf(no, name) };
 			}
 			else
 			{
@@ -313,18 +288,16 @@ namespace ExprParser
 			
 		 }
 		public override string ToString()
-		{{
-			var s = "";
-			s = "obj_var[?]";
-			return s;
-		}}
+		{
+			return "obj_var[?]";
+		}
 	}
 	#endregion
 	
 	#region OptNVarExpr
 	public class OptNVarExpr : OptNExprBase, IOptVarExpr
 	{
-		public double[] souce = default(double[]);
+		public double[] source = default(double[]);
 		public int id = 0;
 		
 		
@@ -339,7 +312,7 @@ namespace ExprParser
 		public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
 		{
 			
-			// id indexes both souce and the name array, so the two must stay aligned: nn[id] names
+			// id indexes both source and the name array, so the two must stay aligned: nn[id] names
 			// the value at sn[id].
 			return new[]{ nn[id] };
 		}
@@ -354,12 +327,12 @@ namespace ExprParser
 			return OptExprBase.AsDefinitelyNumExpr(res, null);
 		}
 		
-		#region Calc're
+		#region Calc
 		public void Calc()
 		{
 			// Reads the slot at call time, so values written into the shared array after building
 			// are seen on the next evaluation.
-			res = souce[id];
+			res = source[id];
 		}
 		
 		public override Action GetCalc()
@@ -369,18 +342,16 @@ namespace ExprParser
 		
 		#endregion
 		public override string ToString()
-		{{
-			var s = "";
-			s = $"num_var[{id}]";
-			return s;
-		}}
+		{
+			return $"num_var[{id}]";
+		}
 	}
 	#endregion
 	
 	#region OptSVarExpr
 	public class OptSVarExpr : OptSExprBase, IOptVarExpr
 	{
-		public string[] souce = default(string[]);
+		public string[] source = default(string[]);
 		public int id = 0;
 		
 		
@@ -407,10 +378,10 @@ namespace ExprParser
 			return OptExprBase.AsStrExpr(res);
 		}
 		
-		#region Calc're
+		#region Calc
 		public void Calc()
 		{
-			res = souce[id];
+			res = source[id];
 		}
 		
 		public override Action GetCalc()
@@ -420,18 +391,16 @@ namespace ExprParser
 		
 		#endregion
 		public override string ToString()
-		{{
-			var s = "";
-			s = $"str_var[{id}]";
-			return s;
-		}}
+		{
+			return $"str_var[{id}]";
+		}
 	}
 	#endregion
 	
 	#region OptOVarExpr
 	public class OptOVarExpr : OptOExprBase, IOptVarExpr
 	{
-		public object[] souce = default(object[]);
+		public object[] source = default(object[]);
 		public int id = 0;
 		
 		
@@ -453,10 +422,10 @@ namespace ExprParser
 			return new UnOptVarExpr(no[id]);
 		}
 		
-		#region Calc're
+		#region Calc
 		public void Calc()
 		{
-			res = souce[id];
+			res = source[id];
 		}
 		
 		public override Action GetCalc()
@@ -466,11 +435,9 @@ namespace ExprParser
 		
 		#endregion
 		public override string ToString()
-		{{
-			var s = "";
-			s = $"obj_var[{id}]";
-			return s;
-		}}
+		{
+			return $"obj_var[{id}]";
+		}
 	}
 	#endregion
 	
@@ -535,23 +502,23 @@ namespace ExprParser
 			var s_vars_new = PABCSystem.PABCSystem.ArrFill(s_vars_names_ls.Count, "");
 			var o_vars_new = PABCSystem.PABCSystem.ArrFill<object>(o_vars_names_ls.Count, null);
 			
-			var upop = n_vars_names_ls.ToArray();
-			var uspp = s_vars_names_ls.ToArray();
-			var uopp = o_vars_names_ls.ToArray();
+			var n_vars_names_new = n_vars_names_ls.ToArray();
+			var s_vars_names_new = s_vars_names_ls.ToArray();
+			var o_vars_names_new = o_vars_names_ls.ToArray();
 			
 			// Binding happens before the optimize passes, so the folding steps see typed variable
 			// nodes.
 			Opted = Opted.
-				FixVarExprs(n_vars_new, s_vars_new, o_vars_new, upop, uspp, uopp).
+				FixVarExprs(n_vars_new, s_vars_new, o_vars_new, n_vars_names_new, s_vars_names_new, o_vars_names_new).
 				Optimize().Openup().Optimize();
 			
 			r = Opted as OptExprBase;
 			
 			// The names and arrays are replaced only after the rebuild succeeds, keeping them
-			// consistent with the nodes' souce references.
-			n_vars_names = upop;
-			s_vars_names = uspp;
-			o_vars_names = uopp;
+			// consistent with the nodes' source references.
+			n_vars_names = n_vars_names_new;
+			s_vars_names = s_vars_names_new;
+			o_vars_names = o_vars_names_new;
 			
 			n_vars = n_vars_new;
 			s_vars = s_vars_new;
@@ -595,19 +562,19 @@ namespace ExprParser
 			var s_vars_new = PABCSystem.PABCSystem.ArrFill(s_vars_names_ls.Count,"");
 			var o_vars_new = PABCSystem.PABCSystem.ArrFill<object>(o_vars_names_ls.Count, null);
 			
-			var upop = n_vars_names_ls.ToArray();
-			var uspp = s_vars_names_ls.ToArray();
-			var uopp = o_vars_names_ls.ToArray();
+			var n_vars_names_new = n_vars_names_ls.ToArray();
+			var s_vars_names_new = s_vars_names_ls.ToArray();
+			var o_vars_names_new = o_vars_names_ls.ToArray();
 			
 			Opted = Opted.
-				FinalFixVarExprs(n_vars_new, s_vars_new, o_vars_new, upop, uspp, uopp).
+				FinalFixVarExprs(n_vars_new, s_vars_new, o_vars_new, n_vars_names_new, s_vars_names_new, o_vars_names_new).
 				Optimize().Openup().Optimize();
 			
 			r = Opted as OptExprBase;
 			
-			n_vars_names = upop;
-			s_vars_names = uspp;
-			o_vars_names = uopp;
+			n_vars_names = n_vars_names_new;
+			s_vars_names = s_vars_names_new;
+			o_vars_names = o_vars_names_new;
 			
 			n_vars = n_vars_new;
 			s_vars = s_vars_new;
@@ -628,8 +595,7 @@ namespace ExprParser
 		/// </summary>
 		protected internal void StartCalc(Dictionary<string, double> n_vars, Dictionary<string, string> s_vars)
 		{
-			var __repeat_i = n_vars_names.Length-1;
-			for (int i = 0; i <= __repeat_i; i++)
+			for (int i = 0; i < n_vars_names.Length; i++)
 			{
 				var name = n_vars_names[i];
 				
@@ -639,8 +605,7 @@ namespace ExprParser
 					this.n_vars[i] = 0.0;
 				
 			}
-			var __repeat_i1 = s_vars_names.Length-1;
-			for (int i = 0; i <= __repeat_i1; i++)
+			for (int i = 0; i < s_vars_names.Length; i++)
 			{
 				var name = s_vars_names[i];
 				
@@ -650,8 +615,7 @@ namespace ExprParser
 					this.s_vars[i] = "";
 				
 			}
-			var __repeat_i2 = o_vars_names.Length-1;
-			for (int i = 0; i <= __repeat_i2; i++)
+			for (int i = 0; i < o_vars_names.Length; i++)
 			{
 				var name = o_vars_names[i];
 				
@@ -721,9 +685,7 @@ namespace ExprParser
 		
 		public override string ToString()
 		{
-			var s = "";
-			s = $"{Main}";
-			return s;
+			return $"{Main}";
 		}
 	}
 	#endregion
@@ -775,9 +737,7 @@ namespace ExprParser
 		
 		public override string ToString()
 		{
-			var s = "";
-			s = $"{Main}";
-			return s;
+			return $"{Main}";
 		}
 		
 	}
@@ -828,9 +788,7 @@ namespace ExprParser
 		
 		public override string ToString()
 		{
-			var s = "";
-			s = $"{Main}";
-			return s;
+			return $"{Main}";
 		}
 	}
 	#endregion

@@ -27,8 +27,6 @@ namespace ExprParser
         /// </summary>
         public static Expr FromString(string text, int i1, int i2)
         {
-            var p = false;
-            
             var counter = new ExprParser_implementation______.CoordCounter(i1);
             var tracker = new ExprParser_implementation______.CoordTracker();
             tracker.Counter = counter;
@@ -62,7 +60,6 @@ namespace ExprParser
                 // character is rejected here, before scanning starts.
                 default:
                     if (PABCSystem_implementation______.PABCSystem_implementation______.IsDigit(text[tracker.Counter.Value - 1]) ||
-                        p ||
                         PABCSystem_implementation______.PABCSystem_implementation______.IsLetter(text[tracker.Counter.Value - 1]) ||
                         (text[tracker.Counter.Value - 1] == '_') ||
                         (text[tracker.Counter.Value - 1] == '(') ||
@@ -179,13 +176,7 @@ namespace ExprParser
         
         public override string ToString()
         {
-            string kitten = "";
-            
-            kitten = $"{this.val}";
-            
-            
-            
-            return kitten;
+            return $"{this.val}";
         }
     }
     
@@ -208,14 +199,7 @@ namespace ExprParser
         
         public override string ToString()
         {
-            string angry_kitten = "";
-            
-            angry_kitten = $"\"{this.val}\"";
-            
-            
-            
-            
-            return angry_kitten;
+            return $"\"{this.val}\"";
         }
     }
     
@@ -251,14 +235,7 @@ namespace ExprParser
         
         public override string ToString()
         {
-            string angry_kitten = "";
-            
-            angry_kitten = $"(+[{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<Expr>(this.Positive, "+")}]-[{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<Expr>(this.Negative, "+")}])";
-            
-            
-            
-            
-            return angry_kitten;
+            return $"(+[{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<Expr>(this.Positive, "+")}]-[{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<Expr>(this.Negative, "+")}])";
         }
     }
     
@@ -272,14 +249,7 @@ namespace ExprParser
         
         public override string ToString()
         {
-            string angry_kitten = "";
-            
-            angry_kitten = $"(*[{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<Expr>(this.Positive, "*")}]/[{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<Expr>(this.Negative, "*")}])";
-            
-            
-            
-            
-            return angry_kitten;
+            return $"(*[{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<Expr>(this.Positive, "*")}]/[{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<Expr>(this.Negative, "*")}])";
         }
     }
     
@@ -293,15 +263,8 @@ namespace ExprParser
         
         public override string ToString()
         {
-            string angry_kitten = "";
-            
             // Needs at least one item in Positive, because First throws on an empty list.
-            angry_kitten = $"PowExpr({Enumerable.First(this.Positive)}^[{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<Expr>(this.Positive.Skip(1), ",")}])";
-            
-            
-            
-            
-            return angry_kitten;
+            return $"PowExpr({Enumerable.First(this.Positive)}^[{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<Expr>(this.Positive.Skip(1), ",")}])";
         }
     }
     
@@ -326,15 +289,7 @@ namespace ExprParser
         
         public override string ToString()
         {
-            string angry_kitten = "";
-            
-            angry_kitten = $"{this.name}({PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<Expr>(this.Arguments, ",")})";
-            
-            
-            
-            
-            
-            return angry_kitten;
+            return $"{this.name}({PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<Expr>(this.Arguments, ",")})";
         }
     }
     
@@ -357,15 +312,7 @@ namespace ExprParser
         
         public override string ToString()
         {
-            string angry_kitten = "";
-            
-            angry_kitten = $"{this.name}";
-            
-            
-            
-            
-            
-            return angry_kitten;
+            return $"{this.name}";
         }
     }
     
@@ -549,14 +496,7 @@ namespace ExprParser
         
         public override string ToString()
         {
-            string angry_kitten = "";
-            
-            angry_kitten = $"{this.res.ToString(nfi)}";
-            
-            
-            
-            
-            return angry_kitten;
+            return $"{this.res.ToString(nfi)}";
         }
     }
     
@@ -576,17 +516,9 @@ namespace ExprParser
         
         public override string ToString()
         {
-            string angry_kitten = "";
-            
             // Long strings are shortened for display. A 250-character value prints as its first
             // 100 characters, then ...", then [250].
-            angry_kitten = this.res.Length >= 100 ? $"\"{this.res.Substring(0, 100)}...\"[{this.res.Length}]" : $"\"{this.res}\"";
-            
-            
-            
-            
-            
-            return angry_kitten;
+            return this.res.Length >= 100 ? $"\"{this.res.Substring(0, 100)}...\"[{this.res.Length}]" : $"\"{this.res}\"";
         }
     }
     
@@ -604,11 +536,7 @@ namespace ExprParser
         
         public override string ToString()
         {
-            string angry_kitten = "";
-            
-            angry_kitten = $"null";
-            
-            return angry_kitten;
+            return $"null";
         }
     }
     
@@ -649,7 +577,7 @@ namespace ExprParser
     /// Holds the values and names so that FixVarExpr can be passed as a Func to
     /// TransformAllSubExprs.
     /// </summary>
-    public class VarFixer2
+    public class VarFixer
     {
         public double[] numValues;
         public string[] strValues;
@@ -658,7 +586,7 @@ namespace ExprParser
         public string[] strVarNames;
         public string[] objVarNames;
         
-        public VarFixer2(double[] _sn, string[] _ss, object[] _so, string[] _nn, string[] _ns, string[] _no)
+        public VarFixer(double[] _sn, string[] _ss, object[] _so, string[] _nn, string[] _ns, string[] _no)
         {
             this.numValues = _sn;
             this.strValues = _ss;
@@ -668,7 +596,7 @@ namespace ExprParser
             this.objVarNames = _no;
         }
         
-        protected internal VarFixer2()
+        protected internal VarFixer()
         {
             
         }
@@ -682,20 +610,20 @@ namespace ExprParser
     /// <summary>
     /// Holds the names so that UnFixVarExpr can be passed as a Func to TransformAllSubExprs.
     /// </summary>
-    public class VarUnfixer2
+    public class VarUnfixer
     {
         public string[] numVarNames;
         public string[] strVarNames;
         public string[] objVarNames;
         
-        public VarUnfixer2(string[] _nn, string[] _ns, string[] _no)
+        public VarUnfixer(string[] _nn, string[] _ns, string[] _no)
         {
             this.numVarNames = _nn;
             this.strVarNames = _ns;
             this.objVarNames = _no;
         }
         
-        protected internal VarUnfixer2()
+        protected internal VarUnfixer()
         {
             
         }
@@ -765,12 +693,12 @@ namespace ExprParser
         /// </summary>
         internal IOptExpr TransformAllSubExprs(Func<IOptExpr, IOptExpr> f)
         {
-            int dist;
-            for (dist = 0; dist <= this.Positive.Count - 1; dist++)
-            this.Positive[dist] = f(this.Positive[dist]) as OptNExprBase;
+            int i;
+            for (i = 0; i <= this.Positive.Count - 1; i++)
+            this.Positive[i] = f(this.Positive[i]) as OptNExprBase;
             
-            for (dist = 0; dist <= this.Negative.Count - 1; dist++)
-            this.Negative[dist] = f(this.Negative[dist]) as OptNExprBase;
+            for (i = 0; i <= this.Negative.Count - 1; i++)
+            this.Negative[i] = f(this.Negative[i]) as OptNExprBase;
             
             return this;
         }
@@ -849,13 +777,13 @@ namespace ExprParser
         
         public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
         {
-            var a = new VarFixer2(sn, ss, so, nn, ns, no);
+            var a = new VarFixer(sn, ss, so, nn, ns, no);
             return TransformAllSubExprs(a.FixVarExpr);
         }
         
         public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no)
         {
-            var a = new VarUnfixer2(nn, ns, no);
+            var a = new VarUnfixer(nn, ns, no);
             return TransformAllSubExprs(a.UnFixVarExpr);
         }
         
@@ -880,32 +808,32 @@ namespace ExprParser
             if (Positive.Concat(Negative).Any(a => a is IOptPlusExpr))
             {
                 
-                var ololo = new OptNNPlusExpr();
+                var flat = new OptNNPlusExpr();
                 foreach (var opt in Positive)
                 {
                     if (opt is OptNNPlusExpr nnpe)
                     {
-                        ololo.Positive.AddRange(nnpe.Positive);
-                        ololo.Negative.AddRange(nnpe.Negative);
+                        flat.Positive.AddRange(nnpe.Positive);
+                        flat.Negative.AddRange(nnpe.Negative);
                     }
                     else
                     {
-                        ololo.Positive.Add(opt);
+                        flat.Positive.Add(opt);
                     }
                 }
                 foreach (var opt in Negative)
                 {
                     if (opt is OptNNPlusExpr nnpe)
                     {
-                        ololo.Negative.AddRange(nnpe.Positive);
-                        ololo.Positive.AddRange(nnpe.Negative);
+                        flat.Negative.AddRange(nnpe.Positive);
+                        flat.Positive.AddRange(nnpe.Negative);
                     }
                     else
                     {
-                        ololo.Negative.Add(opt);
+                        flat.Negative.Add(opt);
                     }
                 }
-                res = ololo;
+                res = flat;
             }
             else
             res = this;
@@ -925,11 +853,11 @@ namespace ExprParser
         {
             this.res = 0;
             
-            for (var dist = 0; dist <= this.Positive.Count - 1; dist++)
-            this.res = this.res + this.Positive[dist].res;
+            for (var i = 0; i <= this.Positive.Count - 1; i++)
+            this.res = this.res + this.Positive[i].res;
             
-            for (var dist = 0; dist <= this.Negative.Count - 1; dist++)
-            this.res = this.res - this.Negative[dist].res;
+            for (var i = 0; i <= this.Negative.Count - 1; i++)
+            this.res = this.res - this.Negative[i].res;
         }
         
         /// <summary>
@@ -952,13 +880,7 @@ namespace ExprParser
         
         public override string ToString()
         {
-            string angry_kitten = "";
-            
-            angry_kitten = $"( [{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<OptNExprBase>(this.Positive, "+")}]-[{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<OptNExprBase>(this.Negative, "+")}] )";
-            
-            
-            
-            return angry_kitten;
+            return $"( [{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<OptNExprBase>(this.Positive, "+")}]-[{PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<OptNExprBase>(this.Negative, "+")}] )";
         }
     }
     
