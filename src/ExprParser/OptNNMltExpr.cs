@@ -41,28 +41,28 @@ namespace ExprParser
 			  }
 			 );
 			var all = this.Positive.Concat(this.Negative);
-			var cntnum = System.Linq.Enumerable.Count<OptNExprBase>(all, a =>
+			var literalCount = System.Linq.Enumerable.Count<OptNExprBase>(all, a =>
 							 {
 							 	return a is IOptLiteralExpr;
 							 }
 						   );
 			// When every factor is a literal the whole node folds into one literal; with no
 			// factors at all this gives 1.0.
-			if ( cntnum == ( ( this.Positive.Count + this.Negative.Count ) ) )
+			if ( literalCount == ( ( this.Positive.Count + this.Negative.Count ) ) )
 			{
-				var oo = new OptNLiteralExpr(1.0);
-				foreach ( var zzz in this.Positive )
+				var lit = new OptNLiteralExpr(1.0);
+				foreach ( var f in this.Positive )
 				{
-					oo.res = ( oo.res * zzz.res );
+					lit.res = ( lit.res * f.res );
 				}
-				foreach ( var zzz in this.Negative )
+				foreach ( var f in this.Negative )
 				{
-					oo.res = ( oo.res / zzz.res );
+					lit.res = ( lit.res / f.res );
 				}
-				return oo;
+				return lit;
 			}
 			// A single literal has nothing to merge with, so the node is kept unchanged.
-			if ( cntnum < 2 )
+			if ( literalCount < 2 )
 				return this;
 			var res = new OptNNMltExpr();
 			var lres = 1.0;
@@ -221,9 +221,7 @@ namespace ExprParser
 		}
 		public override string ToString()
 		{
-			var res = "";
-			res = string.Format("( [{0}]/[{1}] )", string.Join("*", this.Positive), string.Join("*", this.Negative));
-			return res;
+			return string.Format("( [{0}]/[{1}] )", string.Join("*", this.Positive), string.Join("*", this.Negative));
 		}
 	}
 

@@ -68,8 +68,7 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr Openup()
         {
-            OptOMltExpr oe = this;
-            oe.TransformAllSubExprs(a => a.Openup());
+            TransformAllSubExprs(a => a.Openup());
             if ((Positive.Concat(Negative).Any(a => a is IOptMltExpr)))
             {
                 var res = new OptOMltExpr();
@@ -101,8 +100,7 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr Optimize()
         {
-            OptOMltExpr oe = this;
-            oe.TransformAllSubExprs(a => a.Optimize().Openup().Optimize());
+            TransformAllSubExprs(a => a.Optimize().Openup().Optimize());
             // Only operands already known to be text are counted here; anything whose kind is
             // decided at run time is checked again in Calc.
             int count = (Positive.Concat(Negative).Count(a => a is OptSExprBase));
@@ -191,18 +189,18 @@ namespace ExprParser
 
                 // The numeric factors are multiplied first and rounded once: "ab" times 1.5 times
                 // 2 gives three copies, not two.
-                var RRH = new BigInteger(Math.Floor(rhs + .5));
+                var copies = new BigInteger(Math.Floor(rhs + .5));
                 // Rounding a large negative count, e.g. -0.4 + .5, can still give 0, so only
                 // counts below -0.5 reach this check.
-                if (RRH < 0)
-                    throw new CanNotMltNegStringException(this, RRH);
+                if (copies < 0)
+                    throw new CanNotMltNegStringException(this, copies);
                 // The length is checked as a BigInteger before any buffer is sized, so a huge
                 // count fails cleanly instead of overflowing int.
-                var RRLength = RRH * lhs.Length;
-                if (RRLength > int.MaxValue)
-                    throw new TooBigStringException(this, RRLength);
-                var sb = new StringBuilder((int)RRLength);
-                for (int i = 1, m = lhs.Length == 0 ? 0 : (int)RRH; i <= m; i++)
+                var length = copies * lhs.Length;
+                if (length > int.MaxValue)
+                    throw new TooBigStringException(this, length);
+                var sb = new StringBuilder((int)length);
+                for (int i = 1, m = lhs.Length == 0 ? 0 : (int)copies; i <= m; i++)
                     sb.Append(lhs);
                 res = sb.ToString();
             }
@@ -245,11 +243,7 @@ namespace ExprParser
 
         public override string ToString()
         {
-            string res = "";
-            {
-                res = string.Format("( [{0}]/[{1}] )", Positive.JoinIntoString("*"), Negative.JoinIntoString("*"));
-                return res;
-            }
+            return string.Format("( [{0}]/[{1}] )", Positive.JoinIntoString("*"), Negative.JoinIntoString("*"));
         }
     }
 }

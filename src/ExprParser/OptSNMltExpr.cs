@@ -36,27 +36,27 @@ namespace ExprParser
 			}
 			if ( this.Base is IOptLiteralExpr && this.Positive is IOptLiteralExpr  )
 			{
-				var td1 = this.Base.res;
-				var td2 = this.Positive.res;
+				var text = this.Base.res;
+				var times = this.Positive.res;
 				// Rounds the count to the nearest whole number by adding 0.5 and rounding down: 2.5
 				// gives 3, 2.4 gives 2.
-				var bi = new System.Numerics.BigInteger(System.Math.Floor(td2 + 0.5));
-				if ( bi < new System.Numerics.BigInteger(0) )
+				var copies = new System.Numerics.BigInteger(System.Math.Floor(times + 0.5));
+				if ( copies < 0 )
 				{
-					throw new CanNotMltNegStringException(this, bi);
+					throw new CanNotMltNegStringException(this, copies);
 				}
 				// The total length is checked in BigInteger so that a huge count cannot overflow
 				// int; for example "ab" times 3 needs 6 characters.
-				var bi1 = bi * ( (System.Numerics.BigInteger)td1.Length );
-				if ( ( ( bi1 ) > new System.Numerics.BigInteger(int.MaxValue) ) )
+				var length = copies * text.Length;
+				if ( length > int.MaxValue )
 				{
-					throw new TooBigStringException(this, bi1);
+					throw new TooBigStringException(this, length);
 				}
 				// Capacity is set to the exact final length, so the builder never has to grow.
-				var sb = new System.Text.StringBuilder((int)bi1);
-				for ( var j = 1; j <= ( td1.Length == 0 ? 0 : (int)bi ); j += 1 )
+				var sb = new System.Text.StringBuilder((int)length);
+				for ( var j = 1; j <= ( text.Length == 0 ? 0 : (int)copies ); j += 1 )
 				{
-					sb.Append(td1);
+					sb.Append(text);
 				}
 				return new OptSLiteralExpr(sb.ToString());
 			}
@@ -169,22 +169,22 @@ namespace ExprParser
 		{
 			// Duplicates the folding in Optimize, but runs at evaluation time on the children's
 			// current values.
-			var td1 = this.Base.res;
-			var td2 = this.Positive.res;
-			var bi = new System.Numerics.BigInteger(System.Math.Floor(td2 + 0.5));
-			if ( bi < new System.Numerics.BigInteger(0) )
+			var text = this.Base.res;
+			var times = this.Positive.res;
+			var copies = new System.Numerics.BigInteger(System.Math.Floor(times + 0.5));
+			if ( copies < 0 )
 			{
-				throw new CanNotMltNegStringException(this, bi);
+				throw new CanNotMltNegStringException(this, copies);
 			}
-			var bi1 = bi * ( (System.Numerics.BigInteger)td1.Length );
-			if ( ( ( bi1 ) > new System.Numerics.BigInteger(int.MaxValue) ) )
+			var length = copies * text.Length;
+			if ( length > int.MaxValue )
 			{
-				throw new TooBigStringException(this, bi1);
+				throw new TooBigStringException(this, length);
 			}
-			var sb = new System.Text.StringBuilder((int)bi1);
-			for ( var j = 1; j <= ( td1.Length == 0 ? 0 : (int)bi ); j += 1 )
+			var sb = new System.Text.StringBuilder((int)length);
+			for ( var j = 1; j <= ( text.Length == 0 ? 0 : (int)copies ); j += 1 )
 			{
-				sb.Append(td1);
+				sb.Append(text);
 			}
 			this.res = sb.ToString();
 		}
@@ -198,9 +198,7 @@ namespace ExprParser
 		}
 		public override string ToString()
 		{
-			var res = "";
-			res = string.Format("( {0}*{1} )", this.Base, this.Positive);
-			return res;
+			return string.Format("( {0}*{1} )", this.Base, this.Positive);
 		}
 	}
 

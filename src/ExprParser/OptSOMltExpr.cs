@@ -18,10 +18,9 @@ namespace ExprParser
 
         public override IOptExpr Optimize()
         {
-            OptSOMltExpr se = this;
             // Sub-expressions are optimized, flattened, then optimized again so that nested
             // products are merged before the type checks below.
-            se.TransformAllSubExprs(a => a.Optimize().Openup().Optimize());
+            TransformAllSubExprs(a => a.Optimize().Openup().Optimize());
             // A second text operand cannot act as a count.
             if (Positive is OptSExprBase)
                 throw new CannotMltALotStringsException(this, Base, Positive);
@@ -75,8 +74,7 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr Openup()
         {
-            OptSOMltExpr se = this;
-            se.TransformAllSubExprs(a => a.Openup());
+            TransformAllSubExprs(a => a.Openup());
             if (Base is IOptMltExpr o)
             {
                 var res = new OptSNMltExpr();
@@ -121,16 +119,16 @@ namespace ExprParser
             }
             if (!(rhs is double))
                 throw new CannotMltALotStringsException(this, Base, rhs);
-            var RRH = new BigInteger(Math.Floor((double)rhs + .5));
-            if (RRH < 0)
-                throw new CanNotMltNegStringException(this, RRH);
-            var RRLength = RRH * lhs.Length;
+            var copies = new BigInteger(Math.Floor((double)rhs + .5));
+            if (copies < 0)
+                throw new CanNotMltNegStringException(this, copies);
+            var length = copies * lhs.Length;
             // The length is checked as a BigInteger before any buffer is sized, so a huge count
             // fails cleanly instead of overflowing int.
-            if (RRLength > int.MaxValue)
-                throw new TooBigStringException(this, RRLength);
-            var sb = new StringBuilder((int)RRLength);
-            for (int i = 1, m = lhs.Length == 0 ? 0 : (int)RRH; i <= m; i++)
+            if (length > int.MaxValue)
+                throw new TooBigStringException(this, length);
+            var sb = new StringBuilder((int)length);
+            for (int i = 1, m = lhs.Length == 0 ? 0 : (int)copies; i <= m; i++)
                 sb.Append(lhs);
             res = sb.ToString();
         }
@@ -148,9 +146,7 @@ namespace ExprParser
 
         public override string ToString()
         {
-            string res = "";
-            res = string.Format("( {0}*{1} )", Base, Positive);
-            return res;
+            return string.Format("( {0}*{1} )", Base, Positive);
         }
     }
 }

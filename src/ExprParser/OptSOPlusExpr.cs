@@ -66,10 +66,10 @@ namespace ExprParser
 			
 			this.TransformAllSubExprs(OptimizeSubExpr);
 			
-			var str_if_constantCount=Positive.Count(a=>a is IOptLiteralExpr);
+			var literalCount=Positive.Count(a=>a is IOptLiteralExpr);
 			// All operands constant: folds them into one literal, also when Positive is empty,
 			// giving "".
-			if(str_if_constantCount==Positive.Count)
+			if(literalCount==Positive.Count)
 			{
 				//Все операнды являются константами типа string или double
 				//Так что сворачиваем их в одну строку и this возвращоем как литерал string
@@ -87,7 +87,7 @@ namespace ExprParser
 				        }
 				       ).Optimize();
 			}else
-			if(str_if_constantCount<2)
+			if(literalCount<2)
 			{
 				//Сворачивать операдны нечего. Только один или ноль операндов - литералы.
 				return this;
@@ -135,7 +135,6 @@ namespace ExprParser
 		/// <inheritdoc />
 		public override IOptExpr Openup()
 		{ 
-			bool convert_every_double_to_string=true;
 			this.TransformAllSubExprs(a=>a.Openup());
 			
 			
@@ -147,7 +146,7 @@ namespace ExprParser
 				
 				foreach(var o in Positive)
 				{
-					if(o is OptSExprBase && convert_every_double_to_string && o is IOptPlusExpr io)
+					if(o is OptSExprBase && o is IOptPlusExpr io)
 						res.Positive.AddRange(io.GetPositive());
 						else
 						res.Positive.Add(o);
@@ -228,9 +227,7 @@ namespace ExprParser
 
 		public override string ToString ()
 		{
-			var res="";
-			res=$"[ {string.Join("+",Positive)} ]";
-			return res;
+			return $"[ {string.Join("+",Positive)} ]";
 		}
 		
 	}

@@ -37,9 +37,9 @@ namespace ExprParser
 			// counted.
 			this.TransformAllSubExprs(a=>a.Optimize().Openup().Optimize());
 			
-			var str_if_constantCount=Positive.Count(a=>a is IOptLiteralExpr);
+			var literalCount=Positive.Count(a=>a is IOptLiteralExpr);
 			// Every operand constant: the whole sum folds to one literal, "" when there are none.
-			if(str_if_constantCount==Positive.Count)
+			if(literalCount==Positive.Count)
 			{
 				//Все операнды являются константами типа string или double
 				//Так что сворачиваем их в одну строку и this возвращоем как литерал string
@@ -49,7 +49,7 @@ namespace ExprParser
 				return new OptSLiteralExpr(strings.ToString());
 				
 			}
-			else if(str_if_constantCount<2)
+			else if(literalCount<2)
 			{
 				//Сворачивать операдны нечего. Только один или ноль операндов - литералы.
 				return this;
@@ -66,7 +66,7 @@ namespace ExprParser
 					if(o is IOptLiteralExpr)
 				{
 					open_strings=true;
-					strings.Append(((o as OptSLiteralExpr)!.res));
+					strings.Append(o.res);
 				}
 				else
 				{
@@ -126,7 +126,6 @@ namespace ExprParser
 		
 		public override IOptExpr Openup()
 		{
-			bool convert_every_double_to_string=true;
 			this.TransformAllSubExprs(a=>a.Openup());
 			
 			
@@ -139,10 +138,10 @@ namespace ExprParser
 				
 				foreach(var o in Positive)
 				{
-					if(o is OptSExprBase && convert_every_double_to_string && o is IOptPlusExpr ip)
+					if(o is OptSExprBase && o is IOptPlusExpr ip)
 						res.Positive.AddRange(ip.GetPositive().Select(a=>OptExprBase.AsStrExpr(a) as OptSExprBase));
 					else
-						res.Positive.Add((o as OptSExprBase)!);
+						res.Positive.Add(o);
 				}
 				return res;
 			}
@@ -171,9 +170,7 @@ res+=Positive[i].res;
 
 		public override string ToString ()
 		{
-			var res="";
-			res=$"( [{string.Join("+",Positive)}] )";
-			return res;
+			return $"( [{string.Join("+",Positive)}] )";
 		}
 		
 	}
