@@ -28,7 +28,7 @@ namespace ExprParser_implementation______
 	
 	
 	
-	#region DataReal
+	#region CoordTracker
 	public class CoordTracker
 	{
 	public CoordCounter Counter = default(CoordCounter);
@@ -37,18 +37,16 @@ namespace ExprParser_implementation______
 	public CoordTracker() {
 	}
 	public void AddCoord(ArithOp Op)
-	{{
-		var l = (this);
-		var cOp = Op;
+	{
 		// Closes the current span at the index just before the counter, records it, then starts
 		// the next span at the advanced counter under the given operation. The struct copy stored
 		// in Coords is not changed by later edits to curr.
-		l.curr.EndIndex = l.Counter.Value-1;
-		l.Coords.Add(l.curr);
-		l.Counter.Value++;
-		l.curr.StartIndex = l.Counter.Value;
-		l.curr.Operation=cOp;
-	}}
+		curr.EndIndex = Counter.Value-1;
+		Coords.Add(curr);
+		Counter.Value++;
+		curr.StartIndex = Counter.Value;
+		curr.Operation=Op;
+	}
 	}
 	#endregion
 	
@@ -65,12 +63,10 @@ namespace ExprParser_implementation______
 			text = _text;
 		}
 	}
-	public System.Tuple<ArithOp,Expr> BuildExpr(ExprCoord _cur)
-	{{
-		ExprCoord cur = new ExprCoord();
-		cur = _cur;
+	public System.Tuple<ArithOp,Expr> BuildExpr(ExprCoord cur)
+	{
 		return Tuple.Create(cur.Operation, ExprParser_implementation______.GetSimpleExpr(text,cur));
-	}}
+	}
 	protected internal SimpleExprBuilder() {InitText();}
 	}
 	
@@ -86,9 +82,7 @@ namespace ExprParser_implementation______
 		
 		public override void CheckParams()
 		{
-			var l = (this);
-			
-			l.CheckParamsBase();
+			CheckParamsBase();
 		}
 		
 		#region constr
@@ -132,8 +126,7 @@ namespace ExprParser_implementation______
 		
 		public override void CheckParams()
 		{
-			var l = (this);
-			l.CheckParamsBase();
+			CheckParamsBase();
 		}
 		
 		#region constr
@@ -152,12 +145,10 @@ namespace ExprParser_implementation______
 		{
 			var p0 = par[0].GetRes();
 			
-			var b = true;
-			
 			// The parse writes straight into res, so a failed parse can still change res before
 			// the exception is thrown.
 			if (!((p0 is string)
-			&&b&&PABCSystem.PABCSystem.TryStrToFloat(p0 as string, ref res)))
+			&&PABCSystem.PABCSystem.TryStrToFloat(p0 as string, ref res)))
 			throw new InvalidFuncParamTypesException(this, name, 0, typeof(string), p0?.GetType());
 		}
 		public override Action GetCalc()
@@ -178,9 +169,7 @@ namespace ExprParser_implementation______
 		
 		public override void CheckParams()
 		{
-			var l = (this);
-			
-			l.CheckParamsBase();
+			CheckParamsBase();
 		}
 		
 		#region constr
@@ -205,7 +194,7 @@ namespace ExprParser_implementation______
 			// unit, for example "A" gives 65.
 			if ((p0 is string)
 			&& ((p0 as string).Length==1))
-				res = (uint)((p0 as string)[0]);
+				res = (p0 as string)[0];
 			else throw new InvalidFuncParamTypesException(this, name, 0, typeof(string), p0?.GetType());
 		}
 		public override Action GetCalc()
@@ -266,17 +255,10 @@ namespace ExprParser_implementation______
 		{
 			IOptExpr res;
 			
-			var check = new Func<IOptExpr,IOptExpr>(a=>{
-				var aa = a;
-				return aa.Optimize().Openup().Optimize();
-			});
-			
-			
-			
 			// Checked both before and after optimizing the argument, because optimizing can turn
 			// an untyped argument into a text-typed one that must trigger the fallback.
 			CheckParams();
-			par[0] = check(par[0]) as OptExprBase;
+			par[0] = par[0].Optimize().Openup().Optimize() as OptExprBase;
 			
 			CheckParams();
 			
@@ -357,15 +339,8 @@ namespace ExprParser_implementation______
 		{
 			IOptExpr res;
 			
-			var check = new Func<IOptExpr,IOptExpr>(a=>{
-				var aa = a;
-				return aa.Optimize().Openup().Optimize();
-			});
-			
-			
-			
 			CheckParams();
-			Arguments[0] = check(Arguments[0]) as OptExprBase;
+			Arguments[0] = Arguments[0].Optimize().Openup().Optimize() as OptExprBase;
 			
 			// A text argument needs no conversion, so it replaces this node.
 			if (Arguments[0] is OptSExprBase) 
