@@ -48,31 +48,23 @@ public void InitFields()
 public ScriptLoader() => InitFields();
 public void LoadScript(StmParser.StmBlock parent, string fileName)
 {
-  StmParser.StmBlock x = parent;
-  string f = fileName;
   // A file whose full path is already in LoadedFiles is skipped, so repeated or circular references
   // load once, however they spell it;
   // LoadedFiles must be set before the first call.
-  if (!LoadedFiles.Add(new FileInfo(f).FullName))
+  if (!LoadedFiles.Add(new FileInfo(fileName).FullName))
   {
     return ;
   }
-  var fi = new FileInfo(f);
+  var fi = new FileInfo(fileName);
   if (!fi.Exists)
-    throw new StmParser.RefFileNotFound(x, fi.FullName);
+    throw new StmParser.RefFileNotFound(parent, fi.FullName);
   var fname = fi.FullName;
   var fs = fi.OpenRead();
   var text = new StreamReader(fs).ReadToEnd();
-  string[] line_definitions = null;
-  line_definitions = new string[1];
-  line_definitions[0] = "\r";
   // Carriage returns are stripped first so splitting on '\n' alone handles both CRLF and LF files
   // without a trailing '\r' on each line.
-  text = PABCSystem_implementation______.PABCSystem_implementation______.Remove(text, line_definitions);
-  char[] separators = null;
-  separators = new char[1];
-  separators[0] = '\n';
-  var lines = text.Split(separators);
+  text = PABCSystem_implementation______.PABCSystem_implementation______.Remove(text, new[] { "\r" });
+  var lines = text.Split('\n');
   fs.Close();
   var b1 = new StmParser.StmBlock(this.ScriptTarget);
   var file_c = fname;
@@ -188,18 +180,14 @@ public void InitState()
 public ScriptRunner() => InitState();
 public void LogMessage(string message)
 {
-  string c = message;
-  object[] args = null;
-  args = new object[1];
-  args[0] = c;
-  MiscData.MiscData.Log(args);
+  MiscData.MiscData.Log(message);
 }
 public void RunScript()
 {
   try
   {
-    this.Context.Form.ScriptEngine.OutputSink = (StmParser.LogHandler) Delegate.Combine(this.Context.Form.ScriptEngine.OutputSink, new StmParser.LogHandler(this.LogMessage));
-    this.Context.Form.ScriptEngine.stoped = (StmParser.StoppedHandler) Delegate.Combine(this.Context.Form.ScriptEngine.stoped, new StmParser.StoppedHandler(Halt));
+    this.Context.Form.ScriptEngine.OutputSink += this.LogMessage;
+    this.Context.Form.ScriptEngine.stoped += Halt;
     // The script thread suspends itself before executing, so the script starts paused until the
     // hotkey is pressed.
     this.Context.Form.ScriptThread.Suspend();
@@ -300,7 +288,7 @@ internal ScriptExecutionForm(string entry_point, bool debug)
     cw.OutputBox = new System.Windows.Forms.RichTextBox();
     cw.Context.Form.Controls.Add(cw.OutputBox);
     cw.OutputBox.Text = "Susp";
-    this.ScriptEngine.susp_called = (StmParser.SuspendedHandler) Delegate.Combine(this.ScriptEngine.susp_called, new StmParser.SuspendedHandler(cw.ShowSuspended));
+    this.ScriptEngine.susp_called += cw.ShowSuspended;
     cw.NGetKeyState = new Func<byte, byte>(GetKeyState);
     this.pause_thr = new Thread(cw.MonitorPause);
     this.pause_thr.Start();
@@ -418,14 +406,12 @@ public void EnsureQuery()
 }
 public bool MatchScript(ScriptFile script)
 {
-  ScriptFile s1 = script;
   // Query is already lower-cased by the caller, so the match ignores case.
-  return s1.name.ToLower() == Query;
+  return script.name.ToLower() == Query;
 }
 public bool MatchLib(Lib lib)
 {
-  Lib l = lib;
-  return l.name.ToLower() == Query;
+  return lib.name.ToLower() == Query;
 }
 public NameMatcher() => EnsureQuery();
 static NameMatcher()
@@ -570,9 +556,7 @@ internal Lib([Optional, DefaultParameterValue("lib")] string dir, Lib root)
   this.path = dir;
   this.name = Path.GetFileName(dir);
   this.root = root;
-  var sdir = "";
-  foreach (string sdir_loopVar in Directory.EnumerateDirectories(dir)){
-    sdir = sdir_loopVar;
+  foreach (string sdir in Directory.EnumerateDirectories(dir)){
     // A folder with a Main.sac file is a script; any other folder is scanned recursively as a
     // sub-library.
     if (File.Exists(sdir + @"\Main.sac")) this.Scripts.Add(new ScriptFile(sdir)); else this.SubLibs.Add(new Lib(sdir, this));
