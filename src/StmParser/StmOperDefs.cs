@@ -40,7 +40,7 @@ namespace StmParser
 
             // A nonzero IsDown sends a press, and zero sends flag 2, the key-up flag of
             // keybd_event, as OperMouse does with IsPressed.
-            keybd_event((byte)kk, (byte)0,
+            keybd_event((byte)kk, 0,
                   NumToInt(IsDown.res)!=0 ? 0u : 2u, 0);
         }
 
@@ -154,11 +154,11 @@ namespace StmParser
             {
                 // In this statement a nonzero second value presses and zero releases, as in
                 // OperKey.
-                case 1: mouse_event((uint)(NumToInt(IsPressed.res) != 0 ? 0x2u : 0x4u), 0, 0, 0, 0); break;
-                case 2: mouse_event((uint)(NumToInt(IsPressed.res) != 0 ? 0x8u : 0x10u), 0, 0, 0, 0); break;
-                case 4: mouse_event((uint)(NumToInt(IsPressed.res) != 0 ? 0x20u : 0x40u), 0, 0, 0, 0); break;
-                case 5: mouse_event((uint)(NumToInt(IsPressed.res) != 0 ? 0x80u : 0x100u), 0, 0, 0, 0); break;
-                case 6: mouse_event((uint)(NumToInt(IsPressed.res) != 0 ? 0x200u : 0x400u), 0, 0, 0, 0); break;
+                case 1: mouse_event(NumToInt(IsPressed.res) != 0 ? 0x2u : 0x4u, 0, 0, 0, 0); break;
+                case 2: mouse_event(NumToInt(IsPressed.res) != 0 ? 0x8u : 0x10u, 0, 0, 0, 0); break;
+                case 4: mouse_event(NumToInt(IsPressed.res) != 0 ? 0x20u : 0x40u, 0, 0, 0, 0); break;
+                case 5: mouse_event(NumToInt(IsPressed.res) != 0 ? 0x80u : 0x100u, 0, 0, 0, 0); break;
+                case 6: mouse_event(NumToInt(IsPressed.res) != 0 ? 0x200u : 0x400u, 0, 0, 0, 0); break;
                 default: throw new InvalidMouseKeyCodeException(Owner, kk);
             }
         }
@@ -664,9 +664,8 @@ namespace StmParser
 
         public override Action<ExecutingContext> GetCalc()
         {
-            return a =>
+            return ec =>
             {
-                var ec = a;
                 // The callback runs before the thread suspends, so it sees the script still live.
                 if (ec.Owner.susp_called != null) ec.Owner.susp_called();
 
@@ -697,7 +696,6 @@ namespace StmParser
         {
             return a =>
             {
-                var ec = a;
                 // Halt ends the whole program, not only this script.
                 PABCSystem.PABCSystem.Halt();
             };
@@ -755,9 +753,8 @@ namespace StmParser
 
         public override Action<ExecutingContext> GetCalc()
         {
-            return a =>
+            return ec =>
             {
-                var ec = a;
                 // The variable gets a fresh random double on each execution; no input needs
                 // evaluating.
                 ec.SetVar(vname, PABCSystem.PABCSystem.Random());
