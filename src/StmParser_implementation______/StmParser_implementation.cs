@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.IO;
-using System.Threading;
-using System.Runtime.InteropServices;
 using PABCSystem;
-using static PABCSystem.PABCSystem;
 using static StmParser_implementation______.StmParser_implementation______;
 
 
